@@ -1,0 +1,15 @@
+using System;
+using ELSA.Services;
+
+namespace ELSA
+{
+    public class AndroidPasteboardService : IPasteboardService
+    {
+        /// <summary>
+        /// Does nothing on Android; the text is dropped.
+        /// </summary>
+        public void CopyToPasteBoard(String text)
+        {
+        }
+    }
+}

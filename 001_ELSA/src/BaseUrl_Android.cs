@@ -1,0 +1,15 @@
+using ELSA.Services;
+
+namespace ELSA
+{
+    public class BaseUrl_Android : IBaseUrl
+    {
+        /// <summary>
+        /// Root for bundled asset files, used as the web base URL.
+        /// </summary>
+        public string Get()
+        {
+            return "file:///android_asset";
+        }
+    }
+}

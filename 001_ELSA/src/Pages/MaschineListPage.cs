@@ -1,0 +1,68 @@
+using Xamarin.Forms;
+using ELSA.Entities;
+using ELSA.Entities.Helper;
+using ELSA.PageModels;
+using ELSA.Pages;
+using ELSA.Views;
+
+namespace ELSA.Pages
+{
+	/// <summary>
+	/// Grouped, selectable machine list that scrolls to the first selected entry each time it
+	/// appears.
+	/// </summary>
+	public class MaschineListPage : ModeledListPage <MaschinenCell>
+	{
+		ListView _listView;
+
+		public MaschineListPage() : base()
+		{
+			Title = "Maschine";
+
+			_listView = new ListView ();
+			_listView.ItemTemplate = new DataTemplate (typeof(MaschinenCell));
+			_listView.HasUnevenRows = true;
+			_listView.SeparatorColor = ThemeManager.Instance.ThemeGroupHeaderColors;
+			// SelectedItem is cleared after every tap so the same row can be tapped again;
+			// selection state lives in the page model.
+			_listView.ItemSelected += (sender, e) => 
+			{
+				var item = e.SelectedItem as IEntity;
+				if (item != null && PageModel.ShouldSelectItem(item))
+				{
+					PageModel.ItemSelected(item);
+					PageModel.NotifySelectedItemsChanged();
+				}
+				_listView.SelectedItem = null;
+			};
+			Content = new StackLayout
+			{
+				
+				Children =
+				{
+					_listView,
+				}
+			};
+		}
+
+		protected override void OnAppearing ()
+		{
+			base.OnAppearing ();
+
+			var source = this.PageModel.Items;
+			_listView.ItemsSource = source;
+			_listView.IsGroupingEnabled = true;
+			_listView.GroupDisplayBinding = new Binding("Key");
+			_listView.GroupShortNameBinding = new Binding("Key");
+			_listView.GroupHeaderTemplate = new DataTemplate(typeof(ListHeaderCell));
+
+			// Casting to MaschineListPageModel throws if the page is given another page model
+			// type.
+			ResourceMaschine res = ((MaschineListPageModel)this.PageModel).GetFirstSelected ();
+			if(res != null)
+			{
+				_listView.ScrollTo (res, ScrollToPosition.Start, true);
+			}
+		}
+	}
+}

@@ -1,0 +1,22 @@
+using Xamarin.Forms;
+
+using ELSA.Entities;
+using ELSA.Pages;
+using ELSA.PageModels;
+
+using ELSA.Views;
+
+namespace ELSA.Pages
+{
+	/// <summary>
+	/// Title only; everything else comes from the base class.
+	/// </summary>
+	public class MitarbeiterListPage : ModeledListPage<MitarbeiterCell> 
+	{
+		
+		public MitarbeiterListPage () : base()
+		{
+			Title = "Mitarbeiter";
+		}
+	}
+}

@@ -1,0 +1,16 @@
+using System;
+using System.IO;
+using ELSA.Services;
+
+namespace ELSA.PlatformFunctions
+{
+    public class FileAccess_Android : IFileAccess
+    {
+        public string LoadHtmlFile(string fileName)
+        {
+            // Reads from the app's personal folder. File.ReadAllText throws if the file is
+            // missing.
+            return File.ReadAllText(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), fileName));
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace ELSA.Services
+{
+    public interface IDeviceService
+    {
+        /// <summary>
+        /// Returns the identifier of this device.
+        /// </summary>
+        string GetIdentifier();
+    }
+}

@@ -1,0 +1,48 @@
+namespace ELSA.Views
+{
+	using System.ComponentModel;
+	using ELSA.Entities;
+	using ELSA.Entities.Helper;
+	using Xamarin.Forms;
+	
+	/// <summary>
+	/// Shows the bound item's name, prefixed with "+ " while it is selected, and refreshes whenever
+	/// the item raises a property change.
+	/// </summary>
+	public class SelectionCell : ItemCell
+	{
+		public SelectionCell() : base("Name")
+		{
+		}
+
+		protected override void OnBindingContextChanged()
+		{
+			// A context that does not implement INotifyPropertyChanged, or is null, is skipped
+			// here.
+			try
+			{
+				((INotifyPropertyChanged)BindingContext).PropertyChanged += HandlePropertyChanged;
+			}
+			catch
+			{
+			}
+
+			UpdateView();
+		}
+
+		void HandlePropertyChanged(object sender, PropertyChangedEventArgs e)
+		{
+			UpdateView();
+		}
+
+		protected virtual void UpdateView()
+		{
+			// The binding context must be an ISelectableEntity.
+			var item = (ISelectableEntity)BindingContext;
+			if (item.Selected)
+				_label.Text = "+ " + item.Name;
+			else
+				_label.Text = item.Name;
+		}
+	}
+}
