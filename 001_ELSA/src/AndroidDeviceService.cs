@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using ELSA.Services;
 using Android.Provider;
+[assembly: Xamarin.Forms.Dependency(typeof(ELSA.AndroidDeviceService))]
 
 namespace ELSA
 {

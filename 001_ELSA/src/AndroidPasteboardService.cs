@@ -1,5 +1,6 @@
 using System;
 using ELSA.Services;
+[assembly: Xamarin.Forms.Dependency(typeof(ELSA.AndroidPasteboardService))]
 
 namespace ELSA
 {

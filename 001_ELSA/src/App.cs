@@ -4,12 +4,10 @@ using ELSA.Entities;
 using ELSA.PageModels;
 using ELSA.Entities.Helper;
 using ELSA.Services;
-using ELSA.Styles;
 using ELSA.Views;
 using ELSA.Pages;
 using TinyIoC;
 using Xamarin.Forms.Platform.Android;
-using ELSA.Extensions;
 using System.Collections.ObjectModel;
 using Akavache;
 

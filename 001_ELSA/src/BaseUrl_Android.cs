@@ -1,4 +1,5 @@
 using ELSA.Services;
+[assembly: Xamarin.Forms.Dependency(typeof(ELSA.BaseUrl_Android))]
 
 namespace ELSA
 {

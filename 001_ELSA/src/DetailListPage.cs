@@ -1,5 +1,4 @@
 using Xamarin.Forms;
-using ELSA.Extensions;
 
 namespace ELSA
 {

@@ -1,6 +1,4 @@
 using Xamarin.Forms;
-using Theme.Style;
-using ELSA.Extensions;
 using ELSA.Data;
 using ELSA.Services;
 using TinyIoC;

@@ -1,6 +1,4 @@
-using Theme.Style;
 using Xamarin.Forms;
-using ELSA.Extensions;
 
 namespace ELSA
 {

@@ -3,6 +3,7 @@ using Xamarin.Forms;
 using System.Collections.Generic;
 using ELSA;
 using Android.Content;
+[assembly: Dependency(typeof(TextToSpeech_Android))]
 
 namespace ELSA
 {

@@ -2,7 +2,6 @@ using Refractored.Xam.Settings;
 using Refractored.Xam.Settings.Abstractions;
 using Xamarin.Forms;
 using ELSA.Services;
-using ELSA.Android;
 using TinyIoC;
 using System.Threading.Tasks;
 using System;

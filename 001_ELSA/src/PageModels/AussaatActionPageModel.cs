@@ -9,7 +9,6 @@ using ELSA.Services;
 using ELSA.Entities.Properties;
 using SQLite.Net;
 using ELSA.Entities.Helper;
-using ELSA.Entities.Rules;
 using ELSA.Utils;
 
 namespace ELSA.PageModels

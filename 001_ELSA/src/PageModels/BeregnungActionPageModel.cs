@@ -5,7 +5,6 @@ using ELSA.Entities;
 using ELSA.Services;
 using Xamarin.Forms;
 using ELSA.Entities.Properties;
-using ELSA.Resources;
 using Acr.UserDialogs;
 using SQLite.Net;
 using ELSA.Utils;

@@ -7,7 +7,6 @@ using Xamarin.Forms;
 
 using ELSA.Entities;
 using ELSA.Entities.Properties;
-using ELSA.Analytics;
 using ELSA.Services;
 using Xamarin;
 

@@ -6,7 +6,6 @@ using System.Linq;
 using ELSA.Utils;
 using System;
 using System.Globalization;
-using ELSA.View;
 using SQLite.Net;
 using System.Reflection;
 using ELSA.Entities.Properties;

@@ -254,7 +254,7 @@ namespace ELSA.PageModels
 			Action.Verfahren = v.Name;
 		}
 
-		public void OnPropertySelected(Property property)
+		public override void OnPropertySelected(Property property)
 		{
 			switch(property.Type)
 			{			
@@ -266,6 +266,9 @@ namespace ELSA.PageModels
 					if(property.ValueUpdated != null && property.ValueUpdated.CanExecute(null))
 					property.ValueUpdated.Execute(null);
 				}
+				break;
+				default:
+					base.OnPropertySelected(property);
 				break;
 			}
 		}

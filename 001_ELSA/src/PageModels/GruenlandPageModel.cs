@@ -1,4 +1,3 @@
-using ELSA.Base;
 using ELSA.Entities;
 using Xamarin.Forms;
 

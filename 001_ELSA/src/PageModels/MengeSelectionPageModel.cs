@@ -7,7 +7,6 @@ using Xamarin.Forms;
 
 using ELSA.Services;
 using ELSA.Entities.Properties;
-using ELSA.Entities.Entries;
 using ELSA.Entities.Helper;
 
 namespace ELSA.PageModels

@@ -9,7 +9,6 @@ using ELSA.Services;
 using ELSA.Entities.Properties;
 using ELSA.Entities;
 using ELSA.Entities.Helper;
-using ELSA.Entities.Entries;
 
 namespace ELSA.PageModels
 {

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 
 using ELSA.Data;
-using ELSA.Forms;
 using ELSA.Entities;
 using ELSA.Services;
 using ELSA.Entities.Properties;

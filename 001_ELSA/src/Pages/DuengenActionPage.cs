@@ -2,8 +2,6 @@ using Xamarin.Forms;
 using ELSA.Services;
 using ELSA.PageModels;
 using ELSA.Views.Templates;
-using ELSA.Entities.DataModel;
-using ELSA.Views.Templates.Action;
 using ELSA.Views.Templates.CustomMenu;
 using ELSA.Entities.Helper;
 

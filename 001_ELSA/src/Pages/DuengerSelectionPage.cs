@@ -5,7 +5,6 @@ using ELSA.Views.Templates;
 using ELSA.Views.ListViews;
 using ELSA.Entities.Properties;
 using ELSA.PageModels;
-using ELSA.Views.Cells;
 using ELSA.Entities.Helper;
 
 namespace ELSA.Pages
@@ -73,7 +72,7 @@ namespace ELSA.Pages
 			}
 		}
 
-		public void OnItemSelected(object sender, SelectedItemChangedEventArgs e)
+		public override void OnItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
 
 

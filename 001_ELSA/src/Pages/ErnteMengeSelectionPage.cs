@@ -2,9 +2,7 @@ using System;
 using Xamarin.Forms;
 using System.Reactive.Linq;
 using ELSA.PageModels;
-using ELSA.Views.Templates.ResourceView;
 using ELSA.Entities.Helper;
-using ELSA.Views.Templates.ImagePicker;
 
 namespace ELSA.Pages
 {

@@ -7,7 +7,6 @@ using System.Collections;
 using System.Threading.Tasks;
 using ELSA.Services;
 using ELSA.Entities;
-using ELSA.Entities.PSM;
 using ELSA.Views;
 using ELSA.Views.ListViews;
 using ELSA.Views.Templates;

@@ -3,7 +3,6 @@ using Xamarin.Forms;
 using System.Linq;
 using System.Reactive.Linq;
 using ELSA.PageModels;
-using ELSA.Views.Templates.ResourceView;
 using ELSA.Views.Templates.CustomMenu;
 using ELSA.Entities.Helper;
 

@@ -4,13 +4,9 @@ using System.Linq;
 using Xamarin.Forms;
 
 using ELSA.PageModels;
-using ELSA.Entities.DataModel;
-using ELSA.Views.Cells;
 using ELSA.Views.Templates;
-using ELSA.Views.Helper;
 using Acr.UserDialogs;
 using ELSA.Views.ListViews;
-using ELSA.Entities.LandingPage;
 using ELSA.Services;
 using ELSA.Views.Templates.CustomMenu;
 using ELSA.Entities.Helper;

@@ -1,7 +1,6 @@
 using ELSA.PageModels;
 using Xamarin.Forms;
 using ELSA.Entities.Helper;
-using ELSA.Resx;
 using ELSA.Entities;
 
 namespace ELSA.Pages

@@ -1,6 +1,5 @@
 using ELSA.Entities.Helper;
 using ELSA.PageModels;
-using ELSA.Utilities;
 using ELSA.Views.Templates.CustomMenu;
 using System.Linq;
 using System.Threading.Tasks;

@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using ELSA.Entities;
-using ELSA.Entities.PSM;
 using ELSA.Entities.Helper;
 using ELSA.Services;
 using ELSA.PageModels;

@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using ELSA.Services;
 using ELSA.Entities;
-using ELSA.Entities.PSM;
 using ELSA.Views;
 using ELSA.Views.ListViews;
 using ELSA.Views.Templates;

@@ -2,8 +2,6 @@ using System;
 using Xamarin.Forms;
 using ELSA.Services;
 using ELSA.Entities;
-using ELSA.Entities.PSM;
-using ELSA.Entities.Predicates;
 using ELSA.Views;
 using ELSA.Views.ListViews;
 using ELSA.Views.Templates;

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using ELSA.Services;
+[assembly: Xamarin.Forms.Dependency(typeof(ELSA.PlatformFunctions.FileAccess_Android))]
 
 namespace ELSA.PlatformFunctions
 {

@@ -1,5 +1,6 @@
 using Android.Content.PM;
 using ELSA.Services;
+[assembly: Xamarin.Forms.Dependency(typeof(ELSA.PlatformFunctions.VersionInfo_Android))]
 
 namespace ELSA.PlatformFunctions
 {

@@ -3,6 +3,7 @@ using Android.Views;
 using Android.Widget;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
+[assembly: ExportRenderer(typeof(Label), typeof(ELSA.Renderer.ELSALabelRenderer))]
 
 namespace ELSA.Renderer
 {

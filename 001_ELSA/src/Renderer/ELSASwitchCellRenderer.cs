@@ -3,6 +3,7 @@ using Android.Widget;
 using ELSA.Entities.Properties;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
+[assembly: ExportCell(typeof(SwitchCell), typeof(ELSA.Renderer.ELSASwitchCellRenderer))]
 
 namespace ELSA.Renderer
 {

@@ -1,4 +1,3 @@
-using ELSA.BusinessServices;
 using ELSA.Entities;
 
 namespace ELSA.Services

@@ -1,9 +1,7 @@
 using System.ComponentModel;
 using System.Reactive.Linq;
-using ELSA.DependencyService;
 using ELSA.Entities;
 using ELSA.Entities.Helper;
-using ELSA.Interfaces;
 using Xamarin.Forms;
 
 namespace ELSA.Views

@@ -24,7 +24,7 @@ namespace ELSA.Views
         {
             // Requires the running application to be an App; otherwise the cast yields null and
             // reading Mode throws.
-            string mode = (Application.Current as App).Mode;
+            App.AppMode mode = (Application.Current as App).Mode;
 
             // Standard:
             double gridWidth = 0;

@@ -1,5 +1,4 @@
 using System;
-using ELSA.Entities.Android.Persistenz;
 
 namespace ELSA.Entities.Helper
 {

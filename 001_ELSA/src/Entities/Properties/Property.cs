@@ -31,7 +31,7 @@ namespace ELSA.Entities.Properties
         /// HasValue ends up true whenever value is not null, because the Value setter sets it, even
         /// for the button types.
         /// </summary>
-        public Property(string name, string value, PropertyType type, Command selectionCommand)
+        public Property(string name, string value, PropertyType type, Command selectionCommand = null)
         {
             this.Id = InstanceCounter++;
             HasValue = false;
@@ -227,17 +227,17 @@ namespace ELSA.Entities.Properties
         /// <summary>
         /// Adds a new property to the property list.
         /// </summary>
-        public void Add(string name, string value, PropertyType type, Command command)
+        public Property Add(string name, string value, PropertyType type, Command command = null)
         {
-            Add(name, value, null, type, command);
+            return Add(name, value, null, type, command);
         }
 
         /// <summary>
         /// Adds a new property to the property list.
         /// </summary>
-        public void Add(string name, string value, string placeholder, PropertyType type, Command command)
+        public Property Add(string name, string value, string placeholder, PropertyType type, Command command)
         {
-            this.Add(name, value, placeholder, type, command, false);
+            return this.Add(name, value, placeholder, type, command, false);
         }
 
         /// <summary>
@@ -251,12 +251,13 @@ namespace ELSA.Entities.Properties
         /// <summary>
         /// All the other Add overloads end here. The default is not required with no placeholder.
         /// </summary>
-        public void Add(string name, string value, string placeholder, PropertyType type, Command command, bool required)
+        public Property Add(string name, string value, string placeholder, PropertyType type, Command command, bool required)
         {
             var p = new Property(name, value, type, command);
             p.IsRequired = required;
             p.PlaceHolder = placeholder;
             this.Properties.Add(p);
+            return p;
         }
 
         /// <summary>

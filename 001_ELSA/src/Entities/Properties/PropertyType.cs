@@ -25,6 +25,9 @@ namespace ELSA.Entities.Properties
 		FormattedGeneric,
 		FormattedGenericDecimal,
         SimpleLabelText,
-        ReadOnlyMenu
+        ReadOnlyMenu,
+		List,
+		ListMulti,
+		PageNavigator
 	}
 }

@@ -28,7 +28,7 @@ namespace ELSA.Views.Templates
 		}
 	}
 
-	public class FormsItemSelector : DataTemplateSelector
+	public class FormsItemSelector : ELSA.Views.ListViews.DataTemplateSelector
 	{
 	    public DataTemplate CheckBoxItem { get; set; }
 		

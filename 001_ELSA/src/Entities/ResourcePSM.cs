@@ -1,0 +1,79 @@
+using SQLite.Net.Attributes;
+using System.ComponentModel;
+
+namespace ELSA.Entities
+{
+    /// <summary>
+    /// Plant-protection product row in the "psm" table. Selected is list state only.
+    /// </summary>
+    [Table("psm")]
+    public class ResourcePSM : IEntity, ISelectableEntity, INotifyPropertyChanged
+    {
+        #region Private Members
+
+        bool _isSelected;
+
+        #endregion
+
+        #region Public Properties
+
+        [PrimaryKey, AutoIncrement, Column("rw")]
+        public int ID { get; set; }
+
+        [Column("name")]
+        public string Name { get; set; }
+
+        [Column("einheit")]
+        public string Einheit { get; set; }
+
+        [Ignore]
+        public string NameSort
+        {
+            get
+            {
+                // Group key: "?" for a blank name, otherwise the upper-cased first character.
+                if ((string.IsNullOrWhiteSpace(Name)) || (Name.Length == 0))
+                {
+                    return "?";
+                }
+                return Name[0].ToString().ToUpper();
+            }
+        }
+
+        #endregion
+
+        #region INotification Stuff
+
+        public virtual event PropertyChangedEventHandler PropertyChanged;
+
+        [Ignore]
+        public bool Selected
+        {
+            get { return _isSelected; }
+            set
+            {
+                if (value != _isSelected)
+                {
+                    _isSelected = value;
+                    OnPropertyChanged("Name");
+                }
+            }
+        }
+
+        public void ToggleSelection()
+        {
+            Selected = !_isSelected;
+        }
+
+        public virtual void OnPropertyChanged(string propertyName)
+        {
+            var handler = PropertyChanged;
+            if (handler != null)
+            {
+                handler(this, new PropertyChangedEventArgs(propertyName));
+            }
+        }
+
+        #endregion
+    }
+}
