@@ -414,6 +414,7 @@ namespace Phone
                         break;
                 }
                 dialog.Picker = picker;
+                // OK keeps the value the dialog shows, Cancel leaves it: both just close the dialog.
                 dialog.Ok = () => { };
                 dialog.Cancel = () => { };
                 Open(dialog);

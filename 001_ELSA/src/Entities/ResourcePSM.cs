@@ -26,20 +26,6 @@ namespace ELSA.Entities
         [Column("einheit")]
         public string Einheit { get; set; }
 
-        [Ignore]
-        public string NameSort
-        {
-            get
-            {
-                // Group key: "?" for a blank name, otherwise the upper-cased first character.
-                if ((string.IsNullOrWhiteSpace(Name)) || (Name.Length == 0))
-                {
-                    return "?";
-                }
-                return Name[0].ToString().ToUpper();
-            }
-        }
-
         #endregion
 
         #region INotification Stuff

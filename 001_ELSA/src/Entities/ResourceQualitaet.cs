@@ -27,20 +27,6 @@ namespace ELSA.Entities
         [Column("kuerzel")]
         public string Kuerzel { get; set; }
 
-        [Ignore]
-        public string NameSort
-        {
-            get
-            {
-                // Group key: "?" for a blank name, otherwise the upper-cased first character.
-                if ((string.IsNullOrWhiteSpace(Name)) || (Name.Length == 0))
-                {
-                    return "?";
-                }
-                return Name[0].ToString().ToUpper();
-            }
-        }
-
         #endregion
 
         #region INotification Stuff

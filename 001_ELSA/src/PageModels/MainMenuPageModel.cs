@@ -50,27 +50,27 @@ namespace ELSA.PageModels
 
         public void AddAussaat()
         {
-            this.PushPageModel(new AussaatActionPageModel(_dataService));
+            this.PushPageModel<AussaatActionPageModel>();
         }
 
         public void AddMaschinenAction()
         {
-            this.PushPageModel(new MaschinenActionPageModel(_dataService));
+            this.PushPageModel<MaschinenActionPageModel>();
         }
 
         public void AddErnteAction()
         {
-            this.PushPageModel(new ErnteActionPageModel(_dataService));
+            this.PushPageModel<ErnteActionPageModel>();
         }
 
         public void AddFertigationAction()
         {
-            this.PushPageModel(new FertigationActionPageModel(_dataService));
+            this.PushPageModel<FertigationActionPageModel>();
         }
 
         public void AddErtragsRegulierungAction()
         {
-            this.PushPageModel(new ErtragsRegPageModel(_dataService));
+            this.PushPageModel<ErtragsRegPageModel>();
         }
     }
 }
