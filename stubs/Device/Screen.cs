@@ -284,6 +284,12 @@ namespace Phone
                 case TimePicker time:
                     Add(indent, "time", time.Time.ToString(@"hh\:mm", CultureInfo.InvariantCulture), time, () => time.Focus(), cell);
                     return;
+                case WebView web:
+                    // The page's text without its head and tags, as the web view would show it.
+                    var html = (web.Source as HtmlWebViewSource)?.Html ?? (web.Source as UrlWebViewSource)?.Url ?? "";
+                    html = System.Text.RegularExpressions.Regex.Replace(html, "<head.*?</head>|<[^>]+>", " ", System.Text.RegularExpressions.RegexOptions.Singleline);
+                    Add(indent, "web", string.Join(" ", html.Split((char[])null, StringSplitOptions.RemoveEmptyEntries)), web, null, cell);
+                    return;
                 case ListView list:
                     WalkList(list, indent);
                     return;

@@ -46,7 +46,9 @@ int Route(HttpListenerRequest req, HttpListenerResponse res, string path)
         var form = ReadMultipart(req);
         if (!form.TryGetValue("gid", out var gid) || !form.TryGetValue("file", out var file) || file.FileName == null)
             return 400;
-        string dir = Path.Combine(data, Encoding.UTF8.GetString(gid.Content), "uploads");
+        string released = Path.Combine(data, Encoding.UTF8.GetString(gid.Content));
+        if (!Directory.Exists(released)) return 404; // a device not released
+        string dir = Path.Combine(released, "uploads");
         Directory.CreateDirectory(dir);
         File.WriteAllBytes(Path.Combine(dir, Path.GetFileName(file.FileName)), file.Content);
         return 200;

@@ -170,7 +170,8 @@ namespace ELSA.PageModels
 
 		/// <summary>
 		/// Only acts while the current tenant type is "Demo": it switches to the first tenant in
-		/// the list that is not a demo tenant and does nothing if there is none.
+		/// the list that is not a demo tenant (GetMandants gives the demo database as Unknown) and
+		/// does nothing if there is none.
 		/// </summary>
 		async void SelectMandantIfNeccessary()
 		{
@@ -182,7 +183,7 @@ namespace ELSA.PageModels
 
             var mandants = await mandantService.GetMandants();
             foreach(var mandant in mandants) {
-            	if(mandant.Type != Mandant.MandantType.Demo) {
+            	if(mandant.Type != Mandant.MandantType.Unknown) {
                 	Settings.Instance.SelectMandant(mandant);
                     break;
                 }

@@ -1,0 +1,17 @@
+using Xamarin.Forms;
+
+using ELSA.Views;
+
+namespace ELSA.Pages
+{
+	/// <summary>
+	/// Title only; everything else comes from the base class.
+	/// </summary>
+	public class TiereListPage : ModeledListPage<TiereCell>
+	{
+		public TiereListPage() : base()
+		{
+			Title = "Tierart";
+		}
+	}
+}
