@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Globalization;
 using System.IO;
 using Android.Content;
@@ -65,12 +67,36 @@ namespace ELSA.Tests
 
 		public T Model<T>() where T : class => Top.BindingContext as T;
 
-		/// <summary>Runs the UI thread until idle and lets the page on top appear, as the renderer would.</summary>
+		/// <summary>Every page that has been on top, in order.</summary>
+		public List<Page> Shown { get; } = new List<Page>();
+
+		/// <summary>
+		/// Runs the UI thread until idle; a page that left the top disappears and the new top
+		/// appears, as the renderer does.
+		/// </summary>
 		public void Settle()
 		{
 			MainLoop.RunUntilIdle();
-			Top.SendAppearing();
-			MainLoop.RunUntilIdle();
+			while (Shown.LastOrDefault() != Top)
+			{
+				Shown.LastOrDefault()?.SendDisappearing();
+				Shown.Add(Top);
+				Top.IsPlatformEnabled = true;
+				Top.SendAppearing();
+				MainLoop.RunUntilIdle();
+			}
+		}
+
+		public void Back()
+		{
+			App.NavigationPage.SendBackButtonPressed();
+			Settle();
+		}
+
+		public void Toolbar(string text)
+		{
+			((IMenuItemController)Top.ToolbarItems.First(t => t.Text == text)).Activate();
+			Settle();
 		}
 	}
 }

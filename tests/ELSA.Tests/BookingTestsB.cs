@@ -23,7 +23,6 @@ namespace ELSA.Tests
 		readonly Queue<string> answers = new Queue<string>();
 		readonly List<string> alerts = new List<string>();
 		string tenant;
-		Page shown;
 
 		public BookingTestsB()
 		{
@@ -48,21 +47,8 @@ namespace ELSA.Tests
 		{
 			tenant = host.Tenant("demo", db => TenantData.Fill(db, art));
 			host.Launch();
-			Settle();
+			host.Settle();
 			return host.Model<MainMenuPageModel>();
-		}
-
-		/// <summary>Runs the UI and lets the page on top appear and the one it covers disappear, as the phone does.</summary>
-		void Settle()
-		{
-			MainLoop.RunUntilIdle();
-			while (shown != host.Top)
-			{
-				shown?.SendDisappearing();
-				shown = host.Top;
-				shown.IsPlatformEnabled = true;
-				host.Settle();
-			}
 		}
 
 		/// <summary>Taps the form's row of that name or text; a prompt or option sheet it opens gets the answer.</summary>
@@ -73,7 +59,7 @@ namespace ELSA.Tests
 			if (answer != null)
 				answers.Enqueue(answer);
 			form.OnItemSelected(form, new SelectedItemChangedEventArgs(property, 0));
-			Settle();
+			host.Settle();
 		}
 
 		void Date(string row, string date)
@@ -81,7 +67,7 @@ namespace ELSA.Tests
 			Tap(row);
 			var picker = ((StackLayout)((ContentPage)host.Top).Content).Children.OfType<DatePicker>().First();
 			picker.Date = DateTime.ParseExact(date, "dd.MM.yyyy", CultureInfo.InvariantCulture);
-			Settle();
+			host.Settle();
 		}
 
 		/// <summary>Taps the list's rows of those names, as the list page does.</summary>
@@ -94,23 +80,11 @@ namespace ELSA.Tests
 				list.ItemSelected(items.Cast<ISelectableEntity>().First(i => i.Name == name));
 				list.NotifySelectedItemsChanged();
 			}
-			Settle();
-		}
-
-		void Back()
-		{
-			host.App.MainPage.SendBackButtonPressed();
-			Settle();
-		}
-
-		void Toolbar(string text)
-		{
-			((IMenuItemController)host.Top.ToolbarItems.First(t => t.Text == text)).Activate();
-			Settle();
+			host.Settle();
 		}
 
 		/// <summary>"Fertig", and the confirm is answered with Ok.</summary>
-		void Finish() => Toolbar("Fertig");
+		void Finish() => host.Toolbar("Fertig");
 
 		string[] Rows(string table, string columns)
 		{
@@ -124,14 +98,14 @@ namespace ELSA.Tests
 		public void GruenlandnutzungSavesTheUseTheValuesAndTheAnimals()
 		{
 			Launch("A").OpenGruenland();
-			Settle();
+			host.Settle();
 			host.Model<GruenlandPageModel>().AddGruenlandNutzungAction();
-			Settle();
+			host.Settle();
 			Date("Datum Ende", "20.12.2026");
 			Date("Datum", "21.12.2026");
 			Tap("Schläge auswählen ...");
 			Pick("Hohe Wiese");
-			Back();
+			host.Back();
 			Tap("Nutzungsform");
 			Pick("Silage");
 			Tap("MJ NEL o. ME/kg", "6.5");
@@ -143,11 +117,11 @@ namespace ELSA.Tests
 			Tap("Anzahl", "12");
 			Tap("Tierart");
 			Pick("Schaf");
-			Toolbar("Speichern");
+			host.Toolbar("Speichern");
 			Tap("Tier hinzufügen ...");
 			Tap("Tierart");
 			Pick("Milchkuh");
-			Toolbar("Speichern");
+			host.Toolbar("Speichern");
 			Finish();
 
 			Assert.IsType<GruenlandPage>(host.Top);
@@ -160,25 +134,25 @@ namespace ELSA.Tests
 		public void AnAnimalIsChangedInPlaceAndARemovedOneLeavesNoGap()
 		{
 			Launch("A").OpenGruenland();
-			Settle();
+			host.Settle();
 			host.Model<GruenlandPageModel>().AddGruenlandNutzungAction();
-			Settle();
+			host.Settle();
 			Tap("Schläge auswählen ...");
 			Pick("Hohe Wiese");
-			Back();
+			host.Back();
 			foreach (var (tier, anzahl) in new[] { ("Schaf", "3"), ("Milchkuh", "4"), ("Schaf", "5") })
 			{
 				Tap("Tier hinzufügen ...");
 				Tap("Anzahl", anzahl);
 				Tap("Tierart");
 				Pick(tier);
-				Toolbar("Speichern");
+				host.Toolbar("Speichern");
 			}
 			Tap("Milchkuh");
 			Tap("Anzahl", "7");
-			Toolbar("Speichern");
+			host.Toolbar("Speichern");
 			Tap("Schaf");
-			Toolbar("Löschen");
+			host.Toolbar("Löschen");
 			Finish();
 
 			Assert.Equal(new[] { "Milchkuh|7|Schaf|5||" }, Rows("GN", "tier_name1,tier_menge1,tier_name2,tier_menge2,tier_name3,tier_menge3"));
@@ -188,12 +162,12 @@ namespace ELSA.Tests
 		public void GruenlandverbesserungSavesTheImprovementAndTheCare()
 		{
 			Launch("A").OpenGruenland();
-			Settle();
+			host.Settle();
 			host.Model<GruenlandPageModel>().AddGruenlandVerbesserungAction();
-			Settle();
+			host.Settle();
 			Tap("Schläge auswählen ...");
 			Pick("Hohe Wiese");
-			Back();
+			host.Back();
 			Tap("Teilfläche", "50");
 			Tap("Mitarbeiter auswählen ...");
 			Pick("Anna");
@@ -213,14 +187,14 @@ namespace ELSA.Tests
 		public void ErnteSavesTheAmountOfTheField()
 		{
 			Launch("A").AddErnteAction();
-			Settle();
+			host.Settle();
 			Tap("Schläge auswählen ...");
 			Pick("Am Bach");
-			Back();
+			host.Back();
 			Tap("Menge");
 			Tap("Menge", "75");
 			((FormPage)host.Top).PageModel.PropertyGroups.SelectMany(g => g).Single(p => p.Name == "Per ha").BoolValue = false;
-			Toolbar("Speichern");
+			host.Toolbar("Speichern");
 			Tap("Mitarbeiter auswählen ...");
 			Pick("Bert");
 			Finish();
@@ -233,15 +207,15 @@ namespace ELSA.Tests
 		public void LeseSavesTheUnitTheProductAndTheQuality()
 		{
 			Launch("W").AddErnteAction();
-			Settle();
+			host.Settle();
 			Assert.Equal("Lese", host.Top.Title);
 			Tap("Schläge auswählen ...");
 			Pick("Sonnenhang");
-			Back();
+			host.Back();
 			Tap("Menge");
 			Tap("Menge", "3200");
 			Tap("Einheit", "l");
-			Toolbar("Speichern");
+			host.Toolbar("Speichern");
 			Tap("Produkt", "Most");
 			Tap("Mostgewicht", "85");
 			Tap("Säure", "7,5");
@@ -250,7 +224,7 @@ namespace ELSA.Tests
 			((FormPage)host.Top).PageModel.PropertyGroups.SelectMany(g => g).Single(p => p.Name == "Abgabe an WG/EZG").BoolValue = true;
 			Tap("Mitarbeiter auswählen ...");
 			Pick("Anna", "Bert");
-			Back();
+			host.Back();
 			Finish();
 
 			Assert.Equal(new[] { "NEU|Ernte|103(1)|0,8|Anna;Bert|100" }, Rows("buchung", BuchungColumns));
@@ -261,20 +235,20 @@ namespace ELSA.Tests
 		public void FertigationSavesEachFertiliser()
 		{
 			Launch("W").AddFertigationAction();
-			Settle();
+			host.Settle();
 			Tap("Schläge auswählen ...");
 			Pick("Sonnenhang");
-			Back();
+			host.Back();
 			Tap("Dünger hinzufügen ...");
 			Tap("Dünger");
 			Pick("Kalkammonsalpeter");
 			Tap("Menge", "30");
 			Tap("Wassermenge", "500");
 			Tap("Bemerkung", "tropf");
-			Toolbar("Speichern");
+			host.Toolbar("Speichern");
 			Tap("Mitarbeiter auswählen ...");
 			Pick("Anna");
-			Back();
+			host.Back();
 			Finish();
 
 			Assert.Equal(new[] { "NEU|Fertigation|103(1)|0,8|Anna|100" }, Rows("buchung", BuchungColumns));
@@ -285,13 +259,13 @@ namespace ELSA.Tests
 		public void ErtragsregulierungSavesTheMeasureAndTheYields()
 		{
 			Launch("W").AddErtragsRegulierungAction();
-			Settle();
+			host.Settle();
 			Tap("Schläge auswählen ...");
 			Pick("Sonnenhang");
-			Back();
+			host.Back();
 			Tap("Mitarbeiter auswählen ...");
 			Pick("Bert");
-			Back();
+			host.Back();
 			Tap("Verfahren auswählen ...");
 			Pick("Ausdünnen");
 			Tap("Ertrag vor [l/ha]", "9000");
@@ -308,11 +282,11 @@ namespace ELSA.Tests
 		public void AnUnfinishedFormSaysWhatIsMissingAndSavesNothing()
 		{
 			Launch("W").AddFertigationAction();
-			Settle();
+			host.Settle();
 			Finish();
 			Tap("Schläge auswählen ...");
 			Pick("Sonnenhang");
-			Back();
+			host.Back();
 			Finish();
 
 			Assert.Equal(new[] { "Buchung unvollständig|Kein Schlag gewählt", "Buchung unvollständig|Kein Dünger gewählt!" }, alerts);

@@ -22,8 +22,6 @@ namespace ELSA.Tests
 		readonly List<string> dialogs = new List<string>();
 		readonly string tenant;
 		readonly OverviewPageModel overview;
-		readonly List<Page> pages = new List<Page>();
-		Page shown;
 
 		public OverviewTests()
 		{
@@ -40,7 +38,7 @@ namespace ELSA.Tests
 			tenant = host.Tenant("demo", Fill);
 			host.Launch();
 			host.Model<MainMenuPageModel>().OpenOverview();
-			Settle();
+			host.Settle();
 			overview = host.Model<OverviewPageModel>();
 		}
 
@@ -49,7 +47,7 @@ namespace ELSA.Tests
 			MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
 			MessagingCenter.Unsubscribe<Page, PromptArguments>(this, Page.PromptSignalName);
 			// The list pages stay subscribed to the cells' delete message (their database is gone).
-			foreach (var page in pages.OfType<BuchungListPage>())
+			foreach (var page in host.Shown.OfType<BuchungListPage>())
 				MessagingCenter.Unsubscribe<BuchungCell>(page, BuchungCell.DeleteMessageKey);
 			host.Dispose();
 		}
@@ -72,20 +70,6 @@ namespace ELSA.Tests
 					db.Execute("insert into beregnung (bu, menge, schlag) values (?, ?, ?)", b[0], (int)b[0] * 10 + "", b[4]);
 			}
 			db.Execute("insert into duengen (bu, name, einheit, menge, schlag) values (?, ?, ?, ?, ?)", 5, "Kalkammonsalpeter", "dt", "5", "103(1)");
-		}
-
-		/// <summary>Runs the UI and lets the page on top appear and the one it covers disappear, as the phone does.</summary>
-		void Settle()
-		{
-			MainLoop.RunUntilIdle();
-			while (shown != host.Top)
-			{
-				shown?.SendDisappearing();
-				shown = host.Top;
-				shown.IsPlatformEnabled = true;
-				pages.Add(shown);
-				host.Settle();
-			}
 		}
 
 		ListView List => ((StackLayout)((ContentPage)host.Top).Content).Children.OfType<ListView>().Single();
@@ -114,7 +98,7 @@ namespace ELSA.Tests
 		{
 			var row = Rows().First(r => r.Text.Contains(text));
 			((IListViewController)List).NotifyRowTapped(row.G, row.I, row.Cell);
-			Settle();
+			host.Settle();
 		}
 
 		/// <summary>Taps the form's row of that name; a prompt it opens gets the answer.</summary>
@@ -124,14 +108,13 @@ namespace ELSA.Tests
 				answers.Enqueue(answer);
 			var form = (FormPage)host.Top;
 			form.OnItemSelected(form, new SelectedItemChangedEventArgs(form.PageModel.PropertyGroups.SelectMany(g => g).First(p => p.Name == name), 0));
-			Settle();
+			host.Settle();
 		}
 
 		void Toolbar(string text, bool answer)
 		{
 			answers.Enqueue(answer);
-			((IMenuItemController)host.Top.ToolbarItems.Single(t => t.Text == text)).Activate();
-			Settle();
+			host.Toolbar(text);
 		}
 
 		string[] Query(string sql)
@@ -143,7 +126,7 @@ namespace ELSA.Tests
 		void OpenBuchungen()
 		{
 			overview.BuchungListSelected();
-			Settle();
+			host.Settle();
 		}
 
 		[Fact]
@@ -165,7 +148,7 @@ namespace ELSA.Tests
 		public void FieldsAreGroupedByKindAndAFieldOpensOnlyItsBookings()
 		{
 			overview.SchlagListSelected();
-			Settle();
+			host.Settle();
 			Assert.Equal(new[] { "Ackerland", "Ackerland", "Grünland", "Weinland" }, Rows().Select(r => r.Group));
 			Assert.Equal("Name:|Am Bach|Schlag-Nr.:|101(1)|Größe:|2,5|Kultur:|Weizen|Sorte:|Asano", Rows().First().Text);
 
@@ -187,7 +170,7 @@ namespace ELSA.Tests
 			OpenBuchungen();
 
 			((IMenuItemController)Rows().First(r => r.Text.Contains("|Nr.|2|")).Cell.ContextActions.Single(m => m.Text == "Löschen")).Activate();
-			Settle();
+			host.Settle();
 
 			Assert.Equal(new[] { "4", "6", "3", "1", "5" }, Rows().Select(r => r.Text.Split('|')[3]));
 			Assert.Equal(new[] { "1", "3", "4", "5", "6" }, Query("select bu from buchung order by bu"));

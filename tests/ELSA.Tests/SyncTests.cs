@@ -82,7 +82,6 @@ namespace ELSA.Tests
 		readonly List<string> alerts = new List<string>();
 		SuiteProcess suite;
 		string device;
-		Page shown;
 
 		public SyncTests()
 		{
@@ -112,27 +111,8 @@ namespace ELSA.Tests
 					db.Execute("insert into buchung (datum, status, taetigkeit, schlag) values (?, ?, ?, ?)", "02.03.2026", "NEU", "Beregnung", "101");
 			});
 			host.Launch();
-			Settle();
+			host.Settle();
 			device = DependencyService.Get<IDeviceService>().GetIdentifier();
-		}
-
-		/// <summary>Runs the UI and lets the page on top appear and the one it covers disappear, as the phone does.</summary>
-		void Settle()
-		{
-			MainLoop.RunUntilIdle();
-			while (shown != host.Top)
-			{
-				shown?.SendDisappearing();
-				shown = host.Top;
-				shown.IsPlatformEnabled = true;
-				host.Settle();
-			}
-		}
-
-		void Back()
-		{
-			host.App.MainPage.SendBackButtonPressed();
-			Settle();
 		}
 
 		static IEnumerable<T> All<T>(Element element) where T : Element =>
@@ -152,7 +132,7 @@ namespace ELSA.Tests
 			if (answer != null)
 				answers.Enqueue(answer);
 			List.SelectedItem = item;
-			Settle();
+			host.Settle();
 		}
 
 		IEnumerable<Property> Properties => ((IEnumerable<PropertyGroup>)List.ItemsSource).SelectMany(g => g);
@@ -164,7 +144,7 @@ namespace ELSA.Tests
 		void OpenSettings()
 		{
 			((IMenuItemController)host.Top.ToolbarItems.Single()).Activate();
-			Settle();
+			host.Settle();
 		}
 
 		/// <summary>Settings → Synchronisation, pointed at the Suite stand-in (or a port nothing listens on).</summary>
@@ -204,7 +184,7 @@ namespace ELSA.Tests
 
 			Tap("Suite IP", "127.0.0.1");
 			Tap("Suite Port", "8123");
-			Back();
+			host.Back();
 			Tap("Synchronisation");
 
 			Assert.Equal(new[] { "Suite IP|127.0.0.1", "Suite Port|8123" }, Rows.Skip(2).Take(2));
@@ -226,8 +206,8 @@ namespace ELSA.Tests
 			Assert.True(MainLoop.RunUntil(() => Status(Path.Combine(host.Dir, "demo.sqlite")) == "UPL" && Settings.MandantId == "1002", TimeSpan.FromSeconds(5)));
 			Assert.Equal(File.ReadAllBytes(Path.Combine(suite.Dir, device, "1001_E.sqlite")), File.ReadAllBytes(Path.Combine(host.Dir, "1001.sqlite")));
 			Assert.NotEqual("Synchronisiert am|nie", Rows[0]);
-			Back();
-			Back();
+			host.Back();
+			host.Back();
 			Assert.Equal("Musterhof", TenantLabel);
 			Assert.Equal(App.AppMode.Agrar, host.App.Mode);
 		}
@@ -264,7 +244,7 @@ namespace ELSA.Tests
 			var label = (Label)((StackLayout)((ContentPage)host.Top).Content).Children[0];
 
 			((TapGestureRecognizer)label.GestureRecognizers.Single()).SendTapped(label);
-			Settle();
+			host.Settle();
 
 			var cells = ((ITemplatedItemsView<Cell>)List).TemplatedItems.Cast<ViewCell>();
 			Assert.Equal(new[] { "Demo / Unbekannter Mandant|maschinen_brown.png", "Weingut Sonne|ertragsreg_brown.png" },
@@ -288,7 +268,7 @@ namespace ELSA.Tests
 
 			Assert.Equal(Color.FromHex("#BBBBBB"), App.NavigationPage.BarBackgroundColor);
 			Assert.Equal(Color.Black, App.NavigationPage.BarTextColor);
-			Back();
+			host.Back();
 			Assert.Contains("Übersicht|overview_black.png", Tiles);
 		}
 

@@ -365,8 +365,8 @@ namespace ELSA.PageModels
 
 
 			var mitarbeiter = new PropertyGroup ("Mitarbeiter");
-			// A non-empty Name means _mitarbeiter was set through MitarbeiterSelected in this
-			// session; a resumed draft leaves it unset here.
+			// A non-empty Name means _mitarbeiter was set through MitarbeiterSelected or, for a
+			// resumed draft, looked up from the names by ActionPageModel.Init.
 			if (string.IsNullOrEmpty(Buchung.Name)) {
 				mitarbeiter.Add("", "Mitarbeiter auswählen ...", PropertyType.Button, SelectMitarbeiter);
 			} else {
