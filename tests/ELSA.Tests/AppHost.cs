@@ -87,6 +87,10 @@ namespace ELSA.Tests
 			}
 		}
 
+		/// <summary>The element and every element below it that is a T.</summary>
+		public static IEnumerable<T> All<T>(Element element) where T : Element =>
+			(element is T found ? new[] { found } : new T[0]).Concat(element.LogicalChildren.SelectMany(All<T>));
+
 		public void Back()
 		{
 			App.NavigationPage.SendBackButtonPressed();

@@ -56,14 +56,6 @@ namespace ELSA.Tests
 			host.Settle();
 		}
 
-		static IEnumerable<Element> Walk(Element e)
-		{
-			yield return e;
-			var children = e is ContentPage page ? new[] { page.Content } : e is Layout<View> layout ? layout.Children.ToArray() : new View[0];
-			foreach (var child in children.SelectMany(Walk))
-				yield return child;
-		}
-
 		static IEnumerable<object> Rows(IEnumerable source)
 		{
 			foreach (var row in source)
@@ -78,7 +70,7 @@ namespace ELSA.Tests
 		void Tap(string text, string answer = null)
 		{
 			reply = answer;
-			var list = Walk(host.Top).OfType<ListView>().First(l => l.ItemsSource != null);
+			var list = AppHost.All<ListView>(host.Top).First(l => l.ItemsSource != null);
 			list.SelectedItem = Rows(list.ItemsSource).First(r => r is Property p ? p.Name == text || p.Value == text : ((ISelectableEntity)r).Name == text);
 			host.Settle();
 		}
@@ -86,7 +78,7 @@ namespace ELSA.Tests
 		void Time(string row, string time)
 		{
 			Tap(row);
-			Walk(host.Top).OfType<TimePicker>().Single().Time = TimeSpan.Parse(time);
+			AppHost.All<TimePicker>(host.Top).Single().Time = TimeSpan.Parse(time);
 			host.Settle();
 		}
 

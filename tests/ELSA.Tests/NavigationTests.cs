@@ -27,11 +27,8 @@ namespace ELSA.Tests
 			var content = (StackLayout)((ContentPage)host.Top).Content;
 			Assert.Equal("Demo", ((Label)content.Children[0]).Text);
 			var grid = (Grid)content.Children[1];
-			Assert.Equal(tiles, grid.Children.Select(tile => string.Join("|", Texts(tile))));
+			Assert.Equal(tiles, grid.Children.Select(tile => string.Join("|", AppHost.All<Label>(tile).Select(l => l.Text))));
 		}
-
-		static IEnumerable<string> Texts(Element element) =>
-			element is Label label ? new[] { label.Text } : element.LogicalChildren.SelectMany(Texts);
 
 		[Fact]
 		public void APageModelIsShownOnItsPageAndPopped()

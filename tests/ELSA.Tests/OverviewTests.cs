@@ -86,10 +86,7 @@ namespace ELSA.Tests
 			}
 		}
 
-		static string Text(Cell cell) => string.Join("|", Texts(((ViewCell)cell).View));
-
-		static IEnumerable<string> Texts(Element element) =>
-			element is Label label ? new[] { label.Text }.Where(t => !string.IsNullOrEmpty(t)) : element.LogicalChildren.SelectMany(Texts);
+		static string Text(Cell cell) => string.Join("|", AppHost.All<Label>(((ViewCell)cell).View).Select(l => l.Text).Where(t => !string.IsNullOrEmpty(t)));
 
 		string[] Shown() => Rows().Select(r => r.Group + ": " + r.Text).ToArray();
 

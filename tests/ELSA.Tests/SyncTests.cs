@@ -115,14 +115,11 @@ namespace ELSA.Tests
 			device = DependencyService.Get<IDeviceService>().GetIdentifier();
 		}
 
-		static IEnumerable<T> All<T>(Element element) where T : Element =>
-			(element is T found ? new[] { found } : new T[0]).Concat(element.LogicalChildren.SelectMany(All<T>));
-
-		static T Find<T>(Element element) where T : Element => All<T>(element).FirstOrDefault();
+		static T Find<T>(Element element) where T : Element => AppHost.All<T>(element).FirstOrDefault();
 
 		/// <summary>The texts and icon files a view shows.</summary>
-		static string Texts(Element element) => string.Join("|", All<Label>(element).Select(l => l.Text)
-			.Concat(All<Image>(element).Select(i => ((FileImageSource)i.Source).File).Where(f => !string.IsNullOrEmpty(f))));
+		static string Texts(Element element) => string.Join("|", AppHost.All<Label>(element).Select(l => l.Text)
+			.Concat(AppHost.All<Image>(element).Select(i => ((FileImageSource)i.Source).File).Where(f => !string.IsNullOrEmpty(f))));
 
 		ListView List => Find<ListView>(((ContentPage)host.Top).Content);
 
