@@ -56,10 +56,14 @@ namespace Phone
         List<Page> shown = new List<Page>();
         List<Item> items = new List<Item>();
         string printed;
+        // The text last put on the clipboard, shown until the next command.
+        string copied;
 
         public Screen(Application app)
         {
             this.app = app;
+            var clipboard = (Android.Content.ClipboardManager)Android.App.Application.Context.GetSystemService(Android.Content.Context.ClipboardService);
+            clipboard.PrimaryClipChanged += (s, e) => copied = clipboard.PrimaryClip.GetItemAt(0).Text;
             MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, a) => Open(new Dialog
             {
                 Text = $"alert: {Join(a.Title, a.Message)}  " + (a.Accept != null ? $"[ok: {a.Accept}] [cancel: {a.Cancel}]" : $"[ok: {a.Cancel}]"),
@@ -192,6 +196,8 @@ namespace Phone
             }
             if (top is ContentPage content && content.Content != null)
                 Walk(content.Content, "", null, null, null);
+            if (copied != null)
+                Line("", "** clipboard: " + copied);
             if (UserDialogs.LoadingText != null)
                 Line("", "** loading: " + UserDialogs.LoadingText);
             foreach (var dialog in dialogs)
@@ -486,6 +492,7 @@ namespace Phone
         {
             var (command, rest) = Split(line.Trim());
             var top = dialogs.LastOrDefault();
+            copied = null;
             switch (command)
             {
                 case "":

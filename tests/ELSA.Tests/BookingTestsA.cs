@@ -93,12 +93,26 @@ namespace ELSA.Tests
 		{
 			Launch("A");
 			Open(m => m.AddAussaat());
+			// A draft on a new crop, with a switch on, resumed and discarded.
+			Tap("Schläge auswählen ...");
+			Tap("Am Bach");
+			host.Back();
+			Tap("Neue Kultur anlegen ...");
+			host.Model<FormPageModel>().PropertyGroups.SelectMany(g => g).Single(p => p.Name == "Mehrschnittiges Feldfutter").BoolValue = true;
+			host.Back();
+			Open(m => m.AddAussaat());
+			Assert.Equal("101(2)", Shown("Schläge"));
+			host.Toolbar("Verwerfen");
+			Assert.Single(Saved<ResourceSchlag>(), s => s.Ident == "101");
+
 			Tap("Schläge auswählen ...");
 			Tap("Am Bach");
 			host.Back();
 			Tap("Neue Kultur anlegen ...");
 			Tap("Kultur");
-			Tap("Weizen");
+			Tap("Raps");
+			Tap("Sorte");
+			Tap("Lorenzo");
 			Tap("Verfahren", "Drillsaat");
 			Tap("Körner/m²", "350");
 			Tap("Zukaufsaatgut");
@@ -112,8 +126,8 @@ namespace ELSA.Tests
 			var buchung = Booking("Aussaat");
 			Assert.Equal(("101(2)", "Anna"), (buchung.Schlag, buchung.Name));
 			var aussaat = Saved<ActionAussaat>().Single();
-			Assert.Equal((buchung.ID, "Weizen", "Drillsaat", "350", "120", "kg", "J"), (aussaat.ID, aussaat.Kultur, aussaat.Verfahren, aussaat.Koerner, aussaat.Zukauf, aussaat.Einheit, aussaat.PROHA));
-			Assert.Equal(new[] { 1, 2 }, Saved<ResourceSchlag>().Where(s => s.Ident == "101").Select(s => s.Rang).OrderBy(r => r));
+			Assert.Equal((buchung.ID, "Raps", "Drillsaat", "350", "120", "kg", "J", "N"), (aussaat.ID, aussaat.Kultur, aussaat.Verfahren, aussaat.Koerner, aussaat.Zukauf, aussaat.Einheit, aussaat.PROHA, aussaat.Feldfutter));
+			Assert.Equal(new[] { (1, "Weizen", "Asano"), (2, "Raps", "Lorenzo") }, Saved<ResourceSchlag>().Where(s => s.Ident == "101").Select(s => (s.Rang, s.Kultur, s.Sorte)).OrderBy(r => r));
 		}
 
 		[Fact]
@@ -226,7 +240,8 @@ namespace ELSA.Tests
 			Tap("Anna");
 			host.Toolbar("Speichern");
 			Tap("Verfahren auswählen ...");
-			Tap("Pflügen");
+			Tap("Walzen");
+			Assert.Equal("Egge", Shown("Maschine"));
 			Tap("Maschine hinzufügen ...");
 			Time("Beginn", "08:00");
 			Time("Ende", "10:00");
@@ -235,13 +250,26 @@ namespace ELSA.Tests
 			Tap("Mitarbeiter");
 			Tap("Bert");
 			host.Toolbar("Speichern");
+			foreach (var name in new[] { "Bert", "Anna" })
+			{
+				Tap("Durchführende(n) hinzufügen ...");
+				Tap("Mitarbeiter");
+				Tap(name);
+				host.Toolbar("Speichern");
+			}
+			// Removing the worker after the machine entry names the worker before it.
+			Tap("Bert");
+			host.Toolbar("Löschen");
 			host.Toolbar("Fertig");
 
 			var buchung = Booking("Maschinen");
+			Assert.Equal("Anna", buchung.Name);
 			var maschinen = Saved<ActionMaschinen>().Single();
-			Assert.Equal((buchung.ID, "Pflügen", "Schlepper", "101(1)"), (maschinen.BuchungId, maschinen.Verfahren, maschinen.Name, maschinen.Schlag));
+			Assert.Equal((buchung.ID, "Walzen", "Egge", "Schlepper", "101(1)"), (maschinen.BuchungId, maschinen.Verfahren, maschinen.Maschine, maschinen.Name, maschinen.Schlag));
+			var details = Saved<ActionMaschinenDetail>();
 			Assert.Equal(new[] { (buchung.ID, maschinen.ID, (string)null, "Anna", "08:00", "3"), (buchung.ID, maschinen.ID, "Schlepper", "Bert", "08:00", "2") },
-				Saved<ActionMaschinenDetail>().Select(d => (d.BuchungId, d.MaschineId, d.Maschine, d.Mitarbeiter, d.Beginn, d.Dauer)));
+				details.Take(2).Select(d => (d.BuchungId, d.MaschineId, d.Maschine, d.Mitarbeiter, d.Beginn, d.Dauer)));
+			Assert.Equal((3, "Anna"), (details.Count, details.Last().Mitarbeiter));
 		}
 
 		[Theory]
@@ -282,6 +310,8 @@ namespace ELSA.Tests
 			Tap("Dünger");
 			Tap("Kalkammonsalpeter");
 			host.Toolbar("Speichern");
+			Time("Beginn", "08:00");
+			Time("Ende", "09:30");
 			host.Back();
 
 			var draft = Booking("Düngen", "TMP");
@@ -289,10 +319,11 @@ namespace ELSA.Tests
 
 			host.Model<FeldbearbeitungPageModel>().AddDuengenAction();
 			host.Settle();
-			Assert.Equal(("101(1)", "Kalkammonsalpeter"), (Shown("Schläge"), Shown("Dünger")));
+			Assert.Equal(("101(1)", "Kalkammonsalpeter", "09:30"), (Shown("Schläge"), Shown("Dünger"), Shown("Ende")));
+			Time("Beginn", "09:00");
 			host.Toolbar("Fertig");
 
-			Assert.Equal(draft.ID, Booking("Düngen").ID);
+			Assert.Equal((draft.ID, "0,5"), (Booking("Düngen").ID, Booking("Düngen").Dauer));
 			Assert.Equal(draft.ID, Saved<ActionDuengen>().Single().BuchungId);
 		}
 

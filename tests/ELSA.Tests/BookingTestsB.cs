@@ -200,7 +200,7 @@ namespace ELSA.Tests
 			Finish();
 
 			Assert.Equal(new[] { "NEU|Ernte|101(1)|2,5|Bert|100" }, Rows("buchung", BuchungColumns));
-			Assert.Equal(new[] { "101(1)|75|N" }, Rows("ernte", "schlag,menge,proha"));
+			Assert.Equal(new[] { "101(1)|75|dt|N" }, Rows("ernte", "schlag,menge,einheit,proha"));
 		}
 
 		[Fact]

@@ -175,7 +175,7 @@ namespace ELSA.Tests
 		}
 
 		[Fact]
-		public void TheBroomHidesTheConfirmedBookingsOnlyAfterTheConfirm()
+		public void TheBroomDeletesTheConfirmedBookingsOnlyAfterTheConfirm()
 		{
 			OpenBuchungen();
 
@@ -187,7 +187,10 @@ namespace ELSA.Tests
 			Assert.Contains("ausblenden", dialogs.Last());
 			Assert.Equal(new[] { "4", "6", "3", "2" }, Rows().Select(r => r.Text.Split('|')[3]));
 			Assert.Empty(host.Top.ToolbarItems);
-			Assert.Equal(6, Query("select bu from buchung").Length);
+			Assert.Equal(new[] { "2", "3", "4", "6" }, Query("select bu from buchung order by bu"));
+			Assert.Equal(new[] { "2", "3", "4" }, Query("select bu from beregnung union all select bu from duengen order by bu"));
+			OpenBuchungen();
+			Assert.Equal(4, Rows().Count());
 		}
 
 		[Fact]
@@ -214,6 +217,7 @@ namespace ELSA.Tests
 			OpenBuchungen();
 			Tap("|Nr.|5|");
 			Assert.IsType<DuengenActionPage>(host.Top);
+			Assert.Empty(host.Top.ToolbarItems);
 
 			TapForm("Teilfläche");
 			Assert.Empty(dialogs);

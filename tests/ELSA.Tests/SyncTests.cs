@@ -9,6 +9,7 @@ using System.Reactive.Linq;
 using System.Threading;
 using Acr.UserDialogs;
 using Akavache;
+using Android.Content;
 using ELSA.Data;
 using ELSA.Entities.Helper;
 using ELSA.Entities.Properties;
@@ -179,8 +180,12 @@ namespace ELSA.Tests
 			Tap("Synchronisation");
 			Assert.Equal(new[] { "Synchronisiert am|nie", "Geräte-ID|" + device, "Suite IP|10.0.0.248", "Suite Port|80", "|Jetzt synchronisieren ..." }, Rows);
 
+			answers.Enqueue(null);
+			Tap("Suite IP");
 			Tap("Suite IP", "127.0.0.1");
 			Tap("Suite Port", "8123");
+			Tap("Geräte-ID");
+			Assert.Equal(device, ((ClipboardManager)Android.App.Application.Context.GetSystemService(Context.ClipboardService)).PrimaryClip.GetItemAt(0).Text);
 			host.Back();
 			Tap("Synchronisation");
 

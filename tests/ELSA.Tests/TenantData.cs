@@ -20,8 +20,8 @@ namespace ELSA.Tests
 				new object[] { "102", 1, "Hohe Wiese", "1,2", "Grünland", "", "Grünland", "U" },
 				new object[] { "103", 1, "Sonnenhang", "0,8", "Riesling", "Riesling", "Weinland", "K" });
 			Rows("insert into kultur (kultur, kuerzel, art, erueck) values (?, ?, ?, ?)",
-				new object[] { "Weizen", "WW", "Ackerland", "J" }, new object[] { "Riesling", "RI", "Weinland", "N" });
-			Rows("insert into sorte (name, kultur) values (?, ?)", new object[] { "Asano", "Weizen" }, new object[] { "Riesling", "Riesling" });
+				new object[] { "Weizen", "WW", "Ackerland", "J" }, new object[] { "Raps", "RA", "Ackerland", "N" }, new object[] { "Riesling", "RI", "Weinland", "N" });
+			Rows("insert into sorte (name, kultur) values (?, ?)", new object[] { "Asano", "Weizen" }, new object[] { "Lorenzo", "Raps" }, new object[] { "Riesling", "Riesling" });
 			Rows("insert into unterlage (name) values (?)", new object[] { "SO4" });
 			Rows("insert into mitarbeiter (name) values (?)", new object[] { "Anna" }, new object[] { "Bert" });
 			Rows("insert into maschine (name) values (?)", new object[] { "Schlepper" }, new object[] { "Egge" });

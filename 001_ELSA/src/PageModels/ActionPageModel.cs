@@ -4,6 +4,7 @@ using System.Linq;
 
 using ELSA.Services;
 using ELSA.Entities;
+using ELSA.Utils;
 
 namespace ELSA.PageModels
 {
@@ -43,6 +44,12 @@ namespace ELSA.PageModels
 
 			if (Buchung == null)
 				return;
+
+			// Ende is not stored: it is shown again as Beginn plus the stored Dauer, so the duration
+			// follows a changed Beginn or Ende.
+			double dauer;
+			if (string.IsNullOrEmpty(Buchung.Ende) && !string.IsNullOrEmpty(Buchung.Beginn) && double.TryParse(Buchung.Dauer, out dauer))
+				Buchung.Ende = DateUtils.TimeSpanToString(TimeSpan.Parse(Buchung.Beginn) + TimeSpan.FromHours(dauer));
 
 			// Buchung.Schlag holds "Ident(Rang)" entries and Buchung.Name the names, both joined by ";".
 			var schlagKeys = (Buchung.Schlag ?? "").Split(';');

@@ -83,6 +83,23 @@ namespace ELSA.PageModels
                 {
                     Action = q.First();
                 }
+                // A draft's new rank rows are stored only with the finished booking (see SaveItem),
+                // so each "Ident(Rang)" beyond the field's ranks is cloned again from that field.
+                if (Buchung.Status == "TMP")
+                {
+                    foreach (var key in (Buchung.Schlag ?? "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+                    {
+                        var ident = key.Substring(0, key.LastIndexOf('('));
+                        var rang = int.Parse(key.Substring(ident.Length + 1).TrimEnd(')'));
+                        var schlag = _dataService.GetConnection().Table<ResourceSchlag>().Where(v => v.Ident.Equals(ident)).OrderByDescending(v => v.Rang).FirstOrDefault();
+                        if (schlag != null && schlag.Rang < rang)
+                        {
+                            var s2 = schlag.Clone();
+                            s2.Rang = rang;
+                            _schlaege.Add(s2);
+                        }
+                    }
+                }
             }
 
             if (Action == null)
@@ -132,6 +149,8 @@ namespace ELSA.PageModels
             // replaces it in memory.
             _dataService.DeleteItem<ActionAussaat>(Action.ID);
             Action = new ActionAussaat();
+            // The switches are built again from the new action, so they start from "N".
+            _feldfutterProperty = _genehmigungProperty = _gvoProperty = null;
         }
 
         public override void Done()
@@ -154,9 +173,18 @@ namespace ELSA.PageModels
 
 
                 // Field records are saved first because UpdateSchlagText may have given them new
-                // Rang values, and Buchung.Schlag refers to those ranks.
+                // Rang values, and Buchung.Schlag refers to those ranks. A new rank row carries the
+                // crop and variety booked on it and is stored only with the finished booking, so a
+                // discarded draft leaves no field behind.
                 foreach (ResourceSchlag s in _schlaege)
                 {
+                    if (s.ID == 0)
+                    {
+                        if (Buchung.Status == "TMP")
+                            continue;
+                        s.Kultur = Action.Kultur;
+                        s.Sorte = Action.Sorte;
+                    }
                     _dataService.SaveItem<ResourceSchlag>(s);
                 }
                 Buchung.UpdateDauer();

@@ -37,7 +37,6 @@ namespace ELSA.PageModels
         };
 
         List<ActionBuchung> _buchungen = new List<ActionBuchung>();
-        bool _hideConfirmed;
 
         public BuchungListPageModel(IDatabaseService dataService) : base(dataService) { }
 
@@ -67,7 +66,7 @@ namespace ELSA.PageModels
         {
             var schlag = FilterForSchlag == null ? null : FilterForSchlag.Ident + "(" + FilterForSchlag.Rang + ")";
             _buchungen = _dataService.GetItems<ActionBuchung>()
-                .Where(b => (schlag == null || (b.Schlag ?? "").Split(';').Contains(schlag)) && !(_hideConfirmed && IsConfirmed(b)))
+                .Where(b => (schlag == null || (b.Schlag ?? "").Split(';').Contains(schlag)))
                 .OrderByDescending(Date).ThenByDescending(b => b.BuchungID).ToList();
             Items = _buchungen.GroupBy(b => b.DateGroup).Select(g => new Grouping<string, ActionBuchung>(g.Key, g)).ToList();
         }
@@ -78,11 +77,15 @@ namespace ELSA.PageModels
         }
 
         /// <summary>
-        /// Hides the confirmed bookings (ALT, UEB) from this list; nothing is deleted.
+        /// Deletes the confirmed bookings (ALT, UEB) of this list with their action rows, so they
+        /// stay gone.
         /// </summary>
         public void CleanBuchungList()
         {
-            _hideConfirmed = true;
+            foreach (var buchung in _buchungen.Where(IsConfirmed))
+            {
+                _dataService.DeleteBuchung(buchung);
+            }
         }
 
         public override bool ShouldSelectItem(IEntity item)

@@ -155,13 +155,13 @@ namespace ELSA.PageModels
 				foreach (ActionMaschinenDetail amd in DetailActions) {
 					if (!string.IsNullOrEmpty(amd.Maschine))
 					{
-						maschinenstring += amd.Maschine;
-						// The separator is left out only after the last entry of DetailActions, so
-						// the machine names come out joined by ";".
-						if (amd != DetailActions[DetailActions.Count -1])
+						// The separator goes before every machine name but the first, so the
+						// machine names come out joined by ";".
+						if (maschinenstring.Length > 0)
 						{
 							maschinenstring += ";";
 						}
+						maschinenstring += amd.Maschine;
 					}
 				}
 
@@ -347,17 +347,17 @@ namespace ELSA.PageModels
 				DetailActions.RemoveAt(index);
 
 				// When the last entry is removed, the employee name in the Buchung is cleared.
-				// Otherwise it takes the name from the entry before the removed one, or from the
-				// first entry if index 0 was removed.
+				// Otherwise it takes the name from the worker entry (one without a machine) before
+				// the removed one, else from the first worker entry, and is cleared with none left.
 				if (DetailActions.Count < 1)
 				{
 					Buchung.Name = null;
 
 				}
 				else {
-					var prevAction = DetailActions.ElementAt(Math.Max(index - 1, 0));
+					var prevAction = DetailActions.Take(index).LastOrDefault(a => string.IsNullOrEmpty(a.Maschine)) ?? DetailActions.FirstOrDefault(a => string.IsNullOrEmpty(a.Maschine));
 					// store employee name in meta data
-					Buchung.Name = prevAction.Mitarbeiter;
+					Buchung.Name = prevAction?.Mitarbeiter;
 				}
 
 			}
@@ -397,9 +397,9 @@ namespace ELSA.PageModels
 			_verfahren = verfahrenList; // set seleceted items in ListPageModel
 			
 			if (verfahrenList.Count > 0) {
-				// Only the first chosen method is stored in the machine action. The full list is
-				// kept for preselection.
-				MaschinenAction.Verfahren = (verfahrenList[0] as ResourceVerfahren).Name;
+				// Only the first chosen method is stored in the machine action, with its machine.
+				// The full list is kept for preselection.
+				VerfahrenSelected(verfahrenList[0] as ResourceVerfahren);
 
 			} else {
 				MaschinenAction.Verfahren = null;

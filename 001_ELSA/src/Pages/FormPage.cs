@@ -322,8 +322,9 @@ namespace ELSA.Pages
 
 			var ap = Xamarin.Forms.Application.Current as App;
 
-			// The save button only appears when the app is in Enabled mode.
-			if(ap.Enable == App.EnableMode.Enabled)
+			// The save button only appears when the app is in Enabled mode, on a form that is not
+			// read-only.
+			if(ap.Enable == App.EnableMode.Enabled && !PageModel.IsReadonly())
 			{
 				this.ToolbarItems.Add(new ToolbarItem(
 					"Fertig",

@@ -109,19 +109,20 @@ namespace ELSA.Pages
 
         /// <summary>
         /// Only navigators, text and number fields, sync buttons and copyable text react to a tap.
-        /// The selection is cleared only for navigators.
+        /// The selection is cleared on every tap, so the same row can be tapped again.
         /// </summary>
         public void OnItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
             if (e.SelectedItem != null)
             {
                 ELSA.Entities.Properties.Property prop = e.SelectedItem as ELSA.Entities.Properties.Property;
+                // Clearing raises ItemSelected with null, which the check above skips.
+                this._listView.SelectedItem = null;
 
                 if(prop.Type == PropertyType.PageNavigator)
                 {
                     // get the FormPage from the propery page model
                     PageModel.OnPropertySelected(prop);
-                    this._listView.SelectedItem = null;
                     return;
                 }
                 else if(prop.Type == PropertyType.Text || prop.Type == PropertyType.Number)

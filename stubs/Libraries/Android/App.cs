@@ -1,4 +1,5 @@
 // Stands in for Mono.Android: Java.Lang.Object, Android.Runtime, Android.OS, Android.App, Android.Content (+ .PM, .Res).
+// The clipboard service holds the copied text for the process's application.
 using System;
 using System.IO;
 using System.Xml;
@@ -38,6 +39,19 @@ namespace Android.Content
     /// </summary>
     public class Context : Java.Lang.Object
     {
+        public const string ClipboardService = "clipboard";
+
+        ClipboardManager clipboard;
+
+        /// <summary>The clipboard is the only system service here, one per application.</summary>
+        public Java.Lang.Object GetSystemService(string name)
+        {
+            if (name != ClipboardService)
+                return null;
+            var owner = Application.Context ?? this;
+            return owner.clipboard ?? (owner.clipboard = new ClipboardManager());
+        }
+
         public AssetManager Assets
         {
             get { return new AssetManager(Path.Combine(AppContext.BaseDirectory, "Assets")); }
@@ -66,6 +80,60 @@ namespace Android.Content
         {
             var activity = (Activity)Activator.CreateInstance(intent.ComponentType);
             activity.PerformCreate(null);
+        }
+    }
+
+    public class ClipboardManager : Java.Lang.Object
+    {
+        ClipData primaryClip;
+
+        internal ClipboardManager()
+        {
+        }
+
+        public event EventHandler PrimaryClipChanged;
+
+        public ClipData PrimaryClip
+        {
+            get { return primaryClip; }
+            set
+            {
+                primaryClip = value;
+                PrimaryClipChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+    }
+
+    /// <summary>A clip of one plain-text item; its label is not kept.</summary>
+    public class ClipData : Java.Lang.Object
+    {
+        readonly Item item;
+
+        ClipData(Item item)
+        {
+            this.item = item;
+        }
+
+        public static ClipData NewPlainText(string label, string text)
+        {
+            return new ClipData(new Item(text));
+        }
+
+        public Item GetItemAt(int index)
+        {
+            if (index != 0)
+                throw new IndexOutOfRangeException();
+            return item;
+        }
+
+        public class Item
+        {
+            public Item(string text)
+            {
+                Text = text;
+            }
+
+            public string Text { get; }
         }
     }
 

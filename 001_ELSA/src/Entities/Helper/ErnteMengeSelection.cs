@@ -35,7 +35,8 @@ namespace ELSA.Entities.Helper
         }
 
 		/// <summary>
-		/// Unlike the other constructor, Einheit is left null here.
+		/// Einheit is "dt" as in the other constructor, except in Wein mode, where it stays null
+		/// until the user picks one.
 		/// </summary>
 		public ErnteMengeSelection()
         {
@@ -47,6 +48,7 @@ namespace ELSA.Entities.Helper
 
             // Any mode other than Wein gets per-hectare "J".
             PerHa = mode == App.AppMode.Wein ? "N" : "J";
+            if (mode != App.AppMode.Wein) Einheit = "dt";
         }
 
         private void InitOptions()
