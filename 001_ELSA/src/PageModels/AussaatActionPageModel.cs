@@ -91,8 +91,8 @@ namespace ELSA.PageModels
                     {
                         var ident = key.Substring(0, key.LastIndexOf('('));
                         var rang = int.Parse(key.Substring(ident.Length + 1).TrimEnd(')'));
-                        var schlag = _dataService.GetConnection().Table<ResourceSchlag>().Where(v => v.Ident.Equals(ident)).OrderByDescending(v => v.Rang).FirstOrDefault();
-                        if (schlag != null && schlag.Rang < rang)
+                        var schlag = _dataService.GetConnection().Table<ResourceSchlag>().Where(v => v.Ident.Equals(ident)).FirstOrDefault();
+                        if (schlag != null && rang >= _dataService.GetNewRangForSchlag(schlag))
                         {
                             var s2 = schlag.Clone();
                             s2.Rang = rang;
