@@ -209,6 +209,9 @@ namespace ELSA.Tests
 			Launch("W").AddErnteAction();
 			host.Settle();
 			Assert.Equal("Lese", host.Top.Title);
+			((FormPage)host.Top).PageModel.PropertyGroups.SelectMany(g => g).Single(p => p.Name == "Abgabe an WG/EZG").BoolValue = true;
+			host.Toolbar("Verwerfen");
+			Assert.False(((FormPage)host.Top).PageModel.PropertyGroups.SelectMany(g => g).Single(p => p.Name == "Abgabe an WG/EZG").BoolValue);
 			Tap("Schläge auswählen ...");
 			Pick("Sonnenhang");
 			host.Back();

@@ -135,6 +135,8 @@ namespace ELSA.PageModels
             _qualitaeten = new List<IEntity> ();
             _dataService.DeleteItem<ActionErnte>(Ernte.ID);
             Ernte = new ActionErnte();
+            // The switch is built again from the new Ernte, so it starts from "N".
+            _abgabeConditionProperty = null;
         }
 
 
