@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using ELSA.Entities;
+using ELSA.Entities.Properties;
 using ELSA.PageModels;
 using ELSA.Pages;
 using Xamarin.Forms;
@@ -61,6 +62,8 @@ namespace ELSA.Tests
 			form.OnItemSelected(form, new SelectedItemChangedEventArgs(property, 0));
 			host.Settle();
 		}
+
+		Property Switch(string name) => ((FormPage)host.Top).PageModel.PropertyGroups.SelectMany(g => g).Single(p => p.Name == name);
 
 		void Date(string row, string date)
 		{
@@ -193,7 +196,7 @@ namespace ELSA.Tests
 			host.Back();
 			Tap("Menge");
 			Tap("Menge", "75");
-			((FormPage)host.Top).PageModel.PropertyGroups.SelectMany(g => g).Single(p => p.Name == "Per ha").BoolValue = false;
+			Switch("Per ha").BoolValue = false;
 			host.Toolbar("Speichern");
 			Tap("Mitarbeiter auswählen ...");
 			Pick("Bert");
@@ -209,9 +212,9 @@ namespace ELSA.Tests
 			Launch("W").AddErnteAction();
 			host.Settle();
 			Assert.Equal("Lese", host.Top.Title);
-			((FormPage)host.Top).PageModel.PropertyGroups.SelectMany(g => g).Single(p => p.Name == "Abgabe an WG/EZG").BoolValue = true;
+			Switch("Abgabe an WG/EZG").BoolValue = true;
 			host.Toolbar("Verwerfen");
-			Assert.False(((FormPage)host.Top).PageModel.PropertyGroups.SelectMany(g => g).Single(p => p.Name == "Abgabe an WG/EZG").BoolValue);
+			Assert.False(Switch("Abgabe an WG/EZG").BoolValue);
 			Tap("Schläge auswählen ...");
 			Pick("Sonnenhang");
 			host.Back();
@@ -224,7 +227,7 @@ namespace ELSA.Tests
 			Tap("Säure", "7,5");
 			Tap("Qualitätsstufe");
 			Pick("Qualitätswein");
-			((FormPage)host.Top).PageModel.PropertyGroups.SelectMany(g => g).Single(p => p.Name == "Abgabe an WG/EZG").BoolValue = true;
+			Switch("Abgabe an WG/EZG").BoolValue = true;
 			Tap("Mitarbeiter auswählen ...");
 			Pick("Anna", "Bert");
 			host.Back();
