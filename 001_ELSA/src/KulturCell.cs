@@ -142,9 +142,10 @@ namespace ELSA
 
         protected override void UpdateView()
         {
-            // A null binding context, or one that is not a ResourceKultur, throws a
-            // NullReferenceException here.
+            // A null binding context, or one that is not a ResourceKultur, leaves the row as it is.
             var km = BindingContext as ResourceKultur;
+            if (km == null)
+                return;
 
             // Selected is read only when this runs, so a later change shows only after the next
             // UpdateView.

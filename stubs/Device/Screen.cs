@@ -426,8 +426,9 @@ namespace Phone
                         break;
                 }
                 dialog.Picker = picker;
-                // OK keeps the value the dialog shows, Cancel leaves it: both just close the dialog.
-                dialog.Ok = () => { };
+                // OK on a time sets the hour and minute shown, as Android's dialog does (an unchanged
+                // time raises nothing); OK on the others and Cancel just close the dialog.
+                dialog.Ok = picker is TimePicker shown ? () => shown.Time = new TimeSpan(shown.Time.Hours, shown.Time.Minutes, 0) : () => { };
                 dialog.Cancel = () => { };
                 Open(dialog);
             };

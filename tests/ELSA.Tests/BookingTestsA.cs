@@ -161,8 +161,17 @@ namespace ELSA.Tests
 			Tap("Sonnenhang");
 			host.Back();
 			Tap("Teilfläche", "50");
+			// A time picker left without a choice writes nothing; a begin after the end raises the end.
+			Tap("Ende");
+			Assert.Null(Shown("Ende"));
 			Time("Beginn", "08:00");
 			Time("Ende", "10:30");
+			Time("Beginn", "11:00");
+			Assert.Equal("11:00", Shown("Ende"));
+			Time("Beginn", "08:00");
+			Time("Ende", "10:30");
+			Tap("Wassermenge (mm)", "0");
+			Assert.Equal("0", Shown("Wassermenge (mm)"));
 			Tap("Wassermenge (mm)", "12");
 			Tap("Bewässerungsart", "Tropfbewässerung");
 			host.Toolbar("Fertig");

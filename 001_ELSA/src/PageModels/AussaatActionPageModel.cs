@@ -892,10 +892,10 @@ namespace ELSA.PageModels
         public void BeginTimeSelected(TimeSpan ts)
         {
             string tsString = DateUtils.TimeSpanToString(ts);
-            // oldTs is parsed but never used; the parse still throws if Beginn is not a valid
-            // time.
-            TimeSpan oldTs = TimeSpan.Parse(Buchung.Beginn);
+            // A begin after the end raises the end to it, so the duration never turns negative.
+            TimeSpan oldTs = string.IsNullOrEmpty(Buchung.Ende) ? ts : TimeSpan.Parse(Buchung.Ende);
             Buchung.Beginn = tsString;
+            if (oldTs.CompareTo(ts) < 0) Buchung.Ende = tsString;
         }
         public void EndTimeSelected(TimeSpan endTime)
         {

@@ -223,15 +223,16 @@ namespace ELSA.PageModels
 
 		public void BeginTimeSelected(TimeSpan ts) {
 			string start = DateUtils.TimeSpanToString (ts);
-			// end is parsed but never used; Parse throws if Beginn is not a valid time string.
-			TimeSpan end = TimeSpan.Parse (Buchung.Beginn);
+			// A begin after the end raises the end to it, so the duration never turns negative.
+			TimeSpan end = string.IsNullOrEmpty (Buchung.Ende) ? ts : TimeSpan.Parse (Buchung.Ende);
 			Buchung.Beginn = start;
+			if (end.CompareTo (ts) < 0) Buchung.Ende = start;
 		}
 
 		public void EndTimeSelected(TimeSpan endTime) {
 			TimeSpan start = TimeSpan.Parse (Buchung.Beginn);
 			// An end before the start is set to the start, e.g. begin 08:00 and end 07:30 gives
-			// 08:00. Beginn is not re-checked when it changes later.
+			// 08:00.
 			if (endTime.CompareTo (start) < 0) {
 				endTime = start;
 			}

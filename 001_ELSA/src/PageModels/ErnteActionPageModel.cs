@@ -513,8 +513,10 @@ namespace ELSA.PageModels
         public void BeginTimeSelected(TimeSpan ts)
         {
             string time = DateUtils.TimeSpanToString(ts);
-            TimeSpan endts = TimeSpan.Parse(Buchung.Beginn);
+            // A begin after the end raises the end to it, so the duration never turns negative.
+            TimeSpan endts = string.IsNullOrEmpty(Buchung.Ende) ? ts : TimeSpan.Parse(Buchung.Ende);
             Buchung.Beginn = time;
+            if (endts.CompareTo(ts) < 0) Buchung.Ende = time;
         }
 
 

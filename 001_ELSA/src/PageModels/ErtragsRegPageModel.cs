@@ -494,10 +494,10 @@ namespace ELSA.PageModels
     public void BeginTimeSelected(TimeSpan ts)
     {
       string newBeginStrg = DateUtils.TimeSpanToString(ts);
-      // Buchung.Beginn must already hold a parsable time, or TimeSpan.Parse throws before the new
-      // begin is stored.
-      TimeSpan backendEnde = TimeSpan.Parse(Buchung.Beginn);
+      // A begin after the end raises the end to it, so the duration never turns negative.
+      TimeSpan backendEnde = string.IsNullOrEmpty(Buchung.Ende) ? ts : TimeSpan.Parse(Buchung.Ende);
       Buchung.Beginn = newBeginStrg;
+      if (backendEnde.CompareTo(ts) < 0) Buchung.Ende = newBeginStrg;
     }
 
     public void EndTimeSelected(TimeSpan endTime)

@@ -571,9 +571,11 @@ namespace ELSA.PageModels
         public void BeginTimeSelected(TimeSpan ts)
         {
             var startTime = DateUtils.TimeSpanToString(ts);
-            TimeSpan tempEndTime = TimeSpan.Parse(Buchung.Beginn);
+            // A begin after the end raises the end to it, so the duration never turns negative.
+            TimeSpan tempEndTime = string.IsNullOrEmpty(Buchung.Ende) ? ts : TimeSpan.Parse(Buchung.Ende);
 
             Buchung.Beginn = startTime;
+            if (tempEndTime.CompareTo(ts) < 0) Buchung.Ende = startTime;
         }
 
         public void EndTimeSelected(TimeSpan endTime)

@@ -372,10 +372,10 @@ namespace ELSA.PageModels
 
 		public void BeginTimeSelected(TimeSpan ts){
 			var newTS = ELSA.Utils.DateUtils.TimeSpanToString (ts);		
-			// Parsing the old start time throws if it is not a valid time, before the new value is
-			// stored.
-			TimeSpan.Parse(Buchung.Beginn);
+			// A begin after the end raises the end to it, so the duration never turns negative.
+			TimeSpan endTime = string.IsNullOrEmpty(Buchung.Ende) ? ts : TimeSpan.Parse(Buchung.Ende);
 			Buchung.Beginn = newTS;
+			if (endTime.CompareTo(ts) < 0) Buchung.Ende = newTS;
 		}
 
 		public void EndTimeSelected(TimeSpan endTime){

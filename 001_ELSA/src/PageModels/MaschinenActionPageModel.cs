@@ -310,8 +310,10 @@ namespace ELSA.PageModels
 		public void BeginTimeSelected(TimeSpan ts)
 		{
 			string value = DateUtils.TimeSpanToString(ts);
-			TimeSpan.Parse(Buchung.Beginn);
+			// A begin after the end raises the end to it, so the duration never turns negative.
+			TimeSpan endTime = string.IsNullOrEmpty(Buchung.Ende) ? ts : TimeSpan.Parse(Buchung.Ende);
 			Buchung.Beginn = value;
+			if (endTime.CompareTo(ts) < 0) Buchung.Ende = value;
 		}
 
 		public void EndTimeSelected(TimeSpan endTime)

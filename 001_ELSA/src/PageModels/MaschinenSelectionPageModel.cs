@@ -224,8 +224,8 @@ namespace ELSA.PageModels
 		}
 
 		/// <summary>
-		/// Takes the first entry as the machine. The save flag is only updated when the list is
-		/// non-empty, so clearing the machine leaves it as it was.
+		/// Takes the first entry as the machine. Clearing the machine also takes the save option
+		/// away, because an entry needs its machine.
 		/// </summary>
 		public void MaschinenSelected(List<IEntity> maschinenList)
 		{
@@ -235,6 +235,7 @@ namespace ELSA.PageModels
 				ShouldShowSaveOpportunity = MaschinenSelection.Maschine != null;
 			} else {
 				MaschinenSelection.Maschine = null;
+				ShouldShowSaveOpportunity = false;
 			}
 		}
 

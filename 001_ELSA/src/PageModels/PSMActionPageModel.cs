@@ -180,6 +180,8 @@ namespace ELSA.PageModels
 
 		public void BeginTimeSelected(TimeSpan ts) {
 			Buchung.Beginn = DateUtils.TimeSpanToString (ts);
+			// A begin after the end raises the end to it, so the duration never turns negative.
+			if (!string.IsNullOrEmpty (Buchung.Ende) && TimeSpan.Parse (Buchung.Ende).CompareTo (ts) < 0) Buchung.Ende = Buchung.Beginn;
 		}
 
 		public void EndTimeSelected(TimeSpan endTime) {

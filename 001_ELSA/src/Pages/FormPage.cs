@@ -62,6 +62,9 @@ namespace ELSA.Pages
 
 		protected DatePicker _datePicker = new DatePicker();
 		protected TimePicker _timePicker = new TimePicker();
+		// Set while the code itself puts the shown time on the picker, so that only a time the
+		// user confirms reaches the property.
+		bool _showingTime;
 
 		protected DateTime _date;
 		private bool _init
@@ -267,9 +270,9 @@ namespace ELSA.Pages
 			_timePicker.IsVisible = false;
 
 			// TimePicker has no selected event, so changes are caught through the "Time" property
-			// change. Setting Time in code also raises this handler.
+			// change. Setting Time in code also raises it, which _showingTime skips.
 			_timePicker.PropertyChanged += (s, propertyChangedEvent) => {
-				if (propertyChangedEvent.PropertyName == "Time")
+				if (propertyChangedEvent.PropertyName == "Time" && !_showingTime)
 				{
 					OnTimeChanged(_timePicker.Time);
 				}
@@ -370,15 +373,18 @@ namespace ELSA.Pages
 				}
 				else if(_selectedProperty.Type == PropertyType.Time)
 				{
+					_showingTime = true;
 					if (_selectedProperty.HasValue)
 					{
 						_timePicker.Time = TimeSpan.Parse(_selectedProperty.Value);
 					}
 					else
 					{
-						// An empty time defaults to the current time plus one hour.
-						_timePicker.Time = (DateTime.Now - DateTime.Today) + TimeSpan.FromHours(1);
+						// An empty time defaults to the current time plus one hour, taken on the
+						// day after 23:00.
+						_timePicker.Time = DateTime.Now.AddHours(1).TimeOfDay;
 					}
+					_showingTime = false;
 					_timePicker.Focus();	
 				}
 				else if (_selectedProperty.Type == PropertyType.Options)

@@ -37,8 +37,10 @@ namespace ELSA.Views
 
 		protected virtual void UpdateView()
 		{
-			// The binding context must be an ISelectableEntity.
-			var item = (ISelectableEntity)BindingContext;
+			// A binding context that is not an ISelectableEntity, or null, leaves the row as it is.
+			var item = BindingContext as ISelectableEntity;
+			if (item == null)
+				return;
 			if (item.Selected)
 				_label.Text = "+ " + item.Name;
 			else

@@ -92,9 +92,11 @@ namespace ELSA.Views {
 
         protected override void UpdateView()
         {
-            // BindingContext must be a ResourceSorte. A null context or any other type throws
-            // here, and this runs on every change of context.
-            var product = (ResourceSorte)BindingContext;
+            // A null context or any other type than ResourceSorte leaves the row as it is; this
+            // runs on every change of context.
+            var product = BindingContext as ResourceSorte;
+            if (product == null)
+                return;
             {
                 _checkImage.IsVisible = product.Selected;
                 _uncheckedImage.IsVisible = !product.Selected;

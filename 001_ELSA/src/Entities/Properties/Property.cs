@@ -92,9 +92,9 @@ namespace ELSA.Entities.Properties
                     value = value.Replace(".", ",");
                     if (!value.Contains(","))
                     {
-                        // Only whole numbers are stripped. An input of "0" or "000" becomes an
-                        // empty string, while "0,5" keeps its zero.
-                        value = value.TrimStart('0');
+                        // Only whole numbers lose their leading zeros; "000" keeps one zero and
+                        // "0,5" keeps its zero.
+                        value = value.Length > 0 && value.Trim('0').Length == 0 ? "0" : value.TrimStart('0');
                     }
                 }
                 _value = value;
