@@ -31,6 +31,7 @@ namespace ELSA
             // The database path depends on the Mandant setting, so each Mandant has its own file.
             var path = ELSADatabaseService.DestinationPath(Settings.Instance.Mandant);
             Stream file = Application.Context.Assets.Open("elsa.sqlite");
+            file.Close();
 
             // An existing database is never overwritten, so its data survives restarts. A newer
             // bundled database does not replace it.
@@ -57,6 +58,7 @@ namespace ELSA
             AssetManager assets = Application.Context.Assets;
 
             Stream imprint_in = assets.Open("local.html");
+            imprint_in.Close();
 
             // A copy is made when the local file is missing or when the creation time of the bare
             // name is earlier than the local file's. The same rule repeats for each file below.
@@ -74,6 +76,7 @@ namespace ELSA
             }
 
             Stream logo_in = assets.Open("logo.png");
+            logo_in.Close();
             if (!File.Exists(logoPath) || File.GetCreationTime("logo.png") < File.GetCreationTime(logoPath))
             {
                 using (Stream logo_in2 = this.Assets.Open("logo.png"))
@@ -85,6 +88,7 @@ namespace ELSA
             }
 
             Stream css_in = assets.Open("imprint_default.css");
+            css_in.Close();
 
             if (!File.Exists(pathCSS) || File.GetCreationTime("imprint_default.css") < File.GetCreationTime(pathCSS))
             {
@@ -97,6 +101,7 @@ namespace ELSA
             }
 
             Stream help_in = assets.Open("help.html");
+            help_in.Close();
 
             if (!File.Exists(helpPath) || File.GetCreationTime("help.html") < File.GetCreationTime(helpPath))
             {
@@ -109,6 +114,7 @@ namespace ELSA
             }
 
             Stream csshelp_in = assets.Open("help.css");
+            csshelp_in.Close();
 
             if (!File.Exists(helpPangePath) || File.GetCreationTime("help.css") < File.GetCreationTime(helpPangePath))
             {
@@ -121,6 +127,7 @@ namespace ELSA
             }
 
             Stream settings_in = assets.Open("small_settings_black.png");
+            settings_in.Close();
 
             if (!File.Exists(settingsIconPath) || File.GetCreationTime("small_settings_black.png") < File.GetCreationTime(settingsIconPath))
             {

@@ -18,8 +18,7 @@ namespace ELSA.PageModels
         }
 
         /// <summary>
-        /// Appends the two built-in themes on every call, so repeated calls add them again to an
-        /// existing list.
+        /// Fills the list anew with the two built-in themes on every call.
         /// </summary>
         public void Reload()
         {
@@ -27,6 +26,7 @@ namespace ELSA.PageModels
             {
                 _modes = new List<Theme>();
             }
+            _modes.Clear();
             
                 var item = new Theme();
                 var item2 = new Theme();

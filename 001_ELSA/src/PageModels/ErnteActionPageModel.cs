@@ -356,9 +356,9 @@ namespace ELSA.PageModels
                 p.MinValue = 1;
                 p.MaxValue = 100;
                 g.Add(p);
-                // The crop shown is the one from the last plot in the selection.
+                // The crop shown is the first one among the chosen plots, as SchlaegeSelected takes it.
                 foreach (ResourceSchlag s in _schlaege) {
-                    _kultur = s.Kultur;
+                    if (_kultur == null && !string.IsNullOrEmpty(s.Kultur)) _kultur = s.Kultur;
                 }
 				g.Add ("Kultur", _kultur, PropertyType.Generic, null);
                 // The unit and the per-hectare suffix are built into the format, e.g. 1250.5 in

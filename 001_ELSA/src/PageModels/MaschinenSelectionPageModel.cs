@@ -61,12 +61,12 @@ namespace ELSA.PageModels
 
 		/// <summary>
 		/// Seeds the picker lists with stored resources whose name matches the current selection,
-		/// so the list pages open with it preselected. The lists are not cleared first, so repeated
-		/// reloads can add the same entries again.
+		/// so the list pages open with it preselected. The lists are filled anew on each reload.
 		/// </summary>
 		public override void ReloadData ()
 		{
 			if (MaschinenSelection.Mitarbeiter != null) {
+				_mitarbeiter.Clear ();
 				var name = MaschinenSelection.Mitarbeiter.Name;
 				foreach (var v in _databaseService.GetConnection ().Table<ResourceMitarbeiter> ()
 					.Where ((v) => v.Name.Equals (name))) {
@@ -75,6 +75,7 @@ namespace ELSA.PageModels
 			}
 
 			if (MaschinenSelection.Maschine != null) {
+				_maschinen.Clear ();
 				var maschinenName = MaschinenSelection.Maschine.Name;
 				foreach (var v in _databaseService.GetConnection ().Table<ResourceMaschine> ()
 					.Where ((v) => v.Name.Equals (maschinenName))) {

@@ -57,12 +57,13 @@ namespace ELSA.PageModels
 		}			
 
 		/// <summary>
-		/// Adds the stored employees matching the current name so the list page opens preselected.
-		/// There is no clearing, so repeated reloads append again.
+		/// Fills the list anew with the stored employees matching the current name, so the list page
+		/// opens preselected.
 		/// </summary>
 		public override void ReloadData ()
 		{
 			if (MitarbeiterSelection.Mitarbeiter != null) {
+				_mitarbeiter.Clear ();
 				var name = MitarbeiterSelection.Mitarbeiter.Name;
 				foreach (var v in _databaseService.GetConnection ().Table<ResourceMitarbeiter> ()
 				         .Where ((v) => v.Name.Equals (name))) {

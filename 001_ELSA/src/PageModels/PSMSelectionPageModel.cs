@@ -71,8 +71,8 @@ namespace ELSA.PageModels
         public override void ReloadData ()
         {
             if (PSMSelection.PSM != null) {
-                // Rows are appended to _psm on each reload, so repeated reloads before a new pick
-                // can list the same product more than once.
+                // _psm is filled anew on each reload, so the product is listed once.
+                _psm.Clear();
                 var results1 = _databaseService.GetConnection ().Table<ResourcePSM> ().Where (v => v.Name.Equals (PSMSelection.PSM.Name));
                 foreach (var eintrag in results1)
                     _psm.Add (eintrag);
@@ -101,13 +101,14 @@ namespace ELSA.PageModels
             // reused across reloads rather than rebuilt.
             _mengeProperty.Value = mengeString;
             if (_mengeProperty != null && PSMSelection.PSM != null) {
-                _mengeProperty.DisplayFormat = string.Format ("{0} {1}", "{0}", PSMSelection.PSM.Einheit);
+                _mengeProperty.DisplayFormat = string.Format ("{0} {1}", "{0:###,##0.####}", PSMSelection.PSM.Einheit);
             }
             _mengeProperty.MinValue = 0;
             _mengeProperty.MaxValue = 99999;
-            // This format is assigned after the unit format above, so the unit format never takes
-            // effect and the amount shows up to four decimals, e.g. 1234.5 as "1,234.5".
-            _mengeProperty.DisplayFormat = "{0:###,##0.####}";
+            // The amount shows up to four decimals, e.g. 1234.5 as "1,234.5", with the unit above
+            // once a product is chosen.
+            if (PSMSelection.PSM == null)
+                _mengeProperty.DisplayFormat = "{0:###,##0.####}";
 			group.Add (_mengeProperty);
 
             // On a reload the old checkbox state is copied back first, so a toggle made before

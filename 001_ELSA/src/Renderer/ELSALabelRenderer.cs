@@ -13,7 +13,8 @@ namespace ELSA.Renderer
         {
             base.OnElementChanged(e);
 
-            if (Control != null)
+            // The handler is added once, for the first element; a new element reuses it.
+            if (Control != null && e.OldElement == null)
             {
                 // this is the line that does the trick
                 Control.LayoutChange += (object sender, Android.Views.View.LayoutChangeEventArgs args) =>

@@ -437,14 +437,15 @@ namespace ELSA.Services
 		{
 			try
 			{
-				System.IO.FileStream _FileStream =new System.IO.FileStream(_FileName, System.IO.FileMode.Create, System.IO.FileAccess.ReadWrite);
+				using (System.IO.FileStream _FileStream =new System.IO.FileStream(_FileName, System.IO.FileMode.Create, System.IO.FileAccess.ReadWrite))
+				{
+					// Writes a block of bytes to this stream using data from
+					// a byte array.
+					_FileStream.Write(_ByteArray, 0, _ByteArray.Length);
 
-				// Writes a block of bytes to this stream using data from
-				// a byte array.
-				_FileStream.Write(_ByteArray, 0, _ByteArray.Length);
-
-				// close file stream
-				_FileStream.Close();
+					// close file stream
+					_FileStream.Close();
+				}
 
 				return true;
 			}

@@ -222,7 +222,7 @@ namespace ELSA.Views
                 _schlagNrLabel.Text = string.Format("{0}({1})", schlag.Ident, schlag.Rang);
 
                 // _statusLabel is always filled, even though its row only appears in organic mode.
-                // A null or empty status leaves the previous text in place.
+                // A null or empty status clears it.
                 if (_statusLabel != null && !string.IsNullOrEmpty(schlag.Status))
                 {
                     switch (schlag.Status)
@@ -243,6 +243,10 @@ namespace ELSA.Views
                             break;
                     }
 
+                }
+                else if (_statusLabel != null)
+                {
+                    _statusLabel.Text = "";
                 }
                 // Exactly one of the two images is visible, so they act as a single tick box.
                 _checkImage.IsVisible = schlag.Selected;

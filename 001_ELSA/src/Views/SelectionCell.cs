@@ -11,12 +11,18 @@ namespace ELSA.Views
 	/// </summary>
 	public class SelectionCell : ItemCell
 	{
+		// The item whose changes the cell follows, so a cell bound to another item lets it go.
+		INotifyPropertyChanged _item;
+
 		public SelectionCell() : base("Name")
 		{
 		}
 
 		protected override void OnBindingContextChanged()
 		{
+			if (_item != null)
+				_item.PropertyChanged -= HandlePropertyChanged;
+			_item = BindingContext as INotifyPropertyChanged;
 			// A context that does not implement INotifyPropertyChanged, or is null, is skipped
 			// here.
 			try

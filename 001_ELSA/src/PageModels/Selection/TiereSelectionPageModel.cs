@@ -53,8 +53,8 @@ namespace ELSA.PageModels.Selection
 			{
 				var tierName = Selection.Tierart.Name;
 
-				// Records are appended to _tiere without clearing it, so each reload adds the
-				// matching records again.
+				// _tiere is filled anew on each reload, so each matching record is listed once.
+				_tiere.Clear();
 				foreach (var item in _databaseService.GetConnection().Table<ResourceTiere>().Where(v => v.Name.Equals(tierName)))
 					_tiere.Add((IEntity)item);
 				

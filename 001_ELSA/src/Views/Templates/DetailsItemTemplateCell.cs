@@ -84,8 +84,12 @@ namespace ELSA.Views.Templates
 				return;
 			}
 
-			// Label settings changed in these branches are not reset by the others, so they
-			// persist if the same cell is bound again.
+			// Label settings changed in the branches below start again from the constructor's, so
+			// none of them persist if the same cell is bound again.
+			propertyValueLabel.TextColor = Color.Gray;
+			propertyValueLabel.FontAttributes = FontAttributes.None;
+			propertyValueLabel.XAlign = TextAlignment.End;
+			propertyValueLabel.HorizontalOptions = LayoutOptions.End;
 			if (property.Type == PropertyType.Button)
 			{
 				// Button rows follow the app's Enable mode and turn gray when it is Disabled.
