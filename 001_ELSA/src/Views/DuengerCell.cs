@@ -78,9 +78,10 @@ namespace ELSA.Views {
         }
 
         protected override void UpdateView() {
-            // The context must be a ResourceDuenger. Any other type fails the cast, and null fails
-            // on the Selected read.
-            var product = (ResourceDuenger)BindingContext;
+            // A context that is null or no ResourceDuenger leaves both images as they are.
+            var product = BindingContext as ResourceDuenger;
+            if (product == null)
+                return;
 
             _checkImage.IsVisible = product.Selected;
             _uncheckedImage.IsVisible = !product.Selected;

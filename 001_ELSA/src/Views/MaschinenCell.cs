@@ -74,9 +74,10 @@ namespace ELSA.Views {
         }
 
         protected override void UpdateView() {
-            // The cast requires a ResourceMaschine. A null context or another type throws before
-            // either image is updated.
-            var product = (ResourceMaschine)BindingContext;
+            // A null context or another type than ResourceMaschine leaves both images as they are.
+            var product = BindingContext as ResourceMaschine;
+            if (product == null)
+                return;
 
             _checkImage.IsVisible = product.Selected;
             _uncheckedImage.IsVisible = !product.Selected;

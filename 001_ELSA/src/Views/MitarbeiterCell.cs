@@ -98,9 +98,10 @@ namespace ELSA.Views
 
 		protected override void UpdateView()
 		{
-			// Direct cast, so BindingContext must be a ResourceMitarbeiter; a null or any other
-			// object throws here.
-			var resourceMitarbeiter = (ResourceMitarbeiter)BindingContext;
+			// A BindingContext that is null or no ResourceMitarbeiter leaves the icons as they are.
+			var resourceMitarbeiter = BindingContext as ResourceMitarbeiter;
+			if (resourceMitarbeiter == null)
+				return;
 
 			_checkImage.IsVisible = resourceMitarbeiter.Selected;
 			_uncheckedImage.IsVisible = !resourceMitarbeiter.Selected;

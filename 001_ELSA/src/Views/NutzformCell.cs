@@ -75,9 +75,10 @@ namespace ELSA.Views
 
 		protected override void UpdateView ()
 		{
-			// Assumes every bound item is a ResourceNutzform. A null context or another type
-			// throws here, so the cell cannot be bound to anything else.
-			var item = (ResourceNutzform)BindingContext;
+			// A null context or another type than ResourceNutzform leaves the icons as they are.
+			var item = BindingContext as ResourceNutzform;
+			if (item == null)
+				return;
 			_checkImage.IsVisible = item.Selected;
 			_uncheckedImage.IsVisible = !item.Selected;
 		}

@@ -73,9 +73,11 @@ namespace ELSA.Views {
         }
 
         protected override void UpdateView() {
-            // A null BindingContext throws here, and so does any object that is not a ResourcePSM.
-            // Only bind ResourcePSM items to this cell.
-            var product = (ResourcePSM)BindingContext;
+            // A null BindingContext, or any object that is not a ResourcePSM, leaves the icons as
+            // they are.
+            var product = BindingContext as ResourcePSM;
+            if (product == null)
+                return;
 
             _checkImage.IsVisible = product.Selected;
             _uncheckedImage.IsVisible = !product.Selected;

@@ -99,12 +99,14 @@ namespace ELSA.Views
         }
 
         /// <summary>
-        /// BindingContext must be a ResourceQualitaet. Null fails on data.Selected and any other
-        /// type fails the cast. Exactly one icon is visible afterwards.
+        /// A BindingContext that is null or no ResourceQualitaet leaves the icons as they are.
+        /// Otherwise exactly one icon is visible afterwards.
         /// </summary>
         protected override void UpdateView()
         {
-            ELSA.Entities.ResourceQualitaet data = (ELSA.Entities.ResourceQualitaet)BindingContext;
+            var data = BindingContext as ELSA.Entities.ResourceQualitaet;
+            if (data == null)
+                return;
             _checkImage.IsVisible = data.Selected;
             _uncheckedImage.IsVisible = !data.Selected;
         }

@@ -96,13 +96,15 @@ namespace ELSA.Views
         }
 
         /// <summary>
-        /// BindingContext must be a ResourceRegulierung. Null fails on data.Selected and any other
-        /// type fails the cast. Exactly one icon is visible afterwards.
+        /// A BindingContext that is null or no ResourceRegulierung leaves the icons as they are.
+        /// Otherwise exactly one icon is visible afterwards.
         /// </summary>
         protected override void UpdateView()
         {
 
-            ELSA.Entities.ResourceRegulierung data = (ELSA.Entities.ResourceRegulierung)BindingContext;
+            var data = BindingContext as ELSA.Entities.ResourceRegulierung;
+            if (data == null)
+                return;
             _checkImage.IsVisible = data.Selected;
             _uncheckedImage.IsVisible = !data.Selected;
         }

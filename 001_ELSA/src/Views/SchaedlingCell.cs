@@ -73,9 +73,10 @@ namespace ELSA.Views {
         }
 
         protected override void UpdateView() {
-            // The cast needs a ResourceSchaderreger. Any other context type raises
-            // InvalidCastException, and a null context raises NullReferenceException on Selected.
-            var product = (ResourceSchaderreger)BindingContext;
+            // A context that is null or no ResourceSchaderreger leaves both images as they are.
+            var product = BindingContext as ResourceSchaderreger;
+            if (product == null)
+                return;
 
             _checkImage.IsVisible = product.Selected;
             _uncheckedImage.IsVisible = !product.Selected;

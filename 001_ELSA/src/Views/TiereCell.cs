@@ -95,13 +95,15 @@ namespace ELSA.Views
         }
 
         /// <summary>
-        /// BindingContext must be a ResourceTiere. Null fails on data.Selected and any other type
-        /// fails the cast. Exactly one icon is visible afterwards.
+        /// A BindingContext that is null or no ResourceTiere leaves the icons as they are.
+        /// Otherwise exactly one icon is visible afterwards.
         /// </summary>
         protected override void UpdateView()
         {
 
-            ELSA.Entities.ResourceTiere data = (ELSA.Entities.ResourceTiere)BindingContext;
+            var data = BindingContext as ELSA.Entities.ResourceTiere;
+            if (data == null)
+                return;
             _checkImage.IsVisible = data.Selected;
             _uncheckedImage.IsVisible = !data.Selected;
         }

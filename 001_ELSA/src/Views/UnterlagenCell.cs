@@ -96,12 +96,14 @@ namespace ELSA.Views
         }
 
         /// <summary>
-        /// BindingContext must be a ResourceUnterlage. Null fails on data.Selected and any other
-        /// type fails the cast. Exactly one icon is visible afterwards.
+        /// A BindingContext that is null or no ResourceUnterlage leaves the icons as they are.
+        /// Otherwise exactly one icon is visible afterwards.
         /// </summary>
         protected override void UpdateView()
         {
-            ELSA.Entities.ResourceUnterlage data = (ELSA.Entities.ResourceUnterlage)BindingContext;
+            var data = BindingContext as ELSA.Entities.ResourceUnterlage;
+            if (data == null)
+                return;
             _checkImage.IsVisible = data.Selected;
             _uncheckedImage.IsVisible = !data.Selected;
         }
