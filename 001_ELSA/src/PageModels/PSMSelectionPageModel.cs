@@ -234,6 +234,7 @@ namespace ELSA.PageModels
                 ShouldShowSaveOpportunity = (psmList [0] != null) ? true : false;
             } else {
                 PSMSelection.PSM = null;
+                ShouldShowSaveOpportunity = false;
             }
         }
 	}

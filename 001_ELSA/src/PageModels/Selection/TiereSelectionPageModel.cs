@@ -130,6 +130,7 @@ namespace ELSA.PageModels.Selection
 			else
 			{
 				Selection.Tierart = null;
+				ShouldShowSaveOpportunity = false;
 			}
 
 		}
