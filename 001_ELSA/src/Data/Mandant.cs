@@ -1,10 +1,9 @@
-using global::System;
-using global::System.Collections.Generic;
-using global::System.IO;
-using global::System.Threading.Tasks;
-using global::System.Reactive.Linq;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading.Tasks;
+using System.Reactive.Linq;
 using Akavache;
-using ELSA.Data;
 
 namespace ELSA.Data {
 
