@@ -68,7 +68,7 @@ namespace ELSA.PageModels
 
                 // The irrigation details are looked up by the booking's ID; only the first match
                 // is taken.
-                var actions = (_dataService.GetConnection()).Table<ActionBeregnung>().Where(v => v.BuchungId.Equals(((BeregnungActionPageModel)this).Buchung.BuchungID));
+                var actions = (_dataService.GetConnection()).Table<ActionBeregnung>().Where(v => v.BuchungId.Equals(Buchung.BuchungID));
 
                 if (actions.Count() > 0)
                 {

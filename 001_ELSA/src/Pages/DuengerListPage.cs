@@ -2,7 +2,6 @@ using Xamarin.Forms;
 using ELSA.Entities;
 using ELSA.Entities.Helper;
 using ELSA.PageModels;
-using ELSA.Pages;
 using ELSA.Views;
 
 namespace ELSA.Pages

@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using ELSA.Entities;
 using ELSA.PageModels;
-using ELSA.Pages;
 using ELSA.Views;
 
 namespace ELSA.Pages

@@ -102,7 +102,7 @@ namespace ELSA.Pages
             // The title is read from the model on every appearance, so it stays in step with the
             // model.
             Title = PageModel.Title;
-            // Tiles are added only after a 120 ms delay; the existing comment gives the reason.
+            // Tiles are added only after a 120 ms delay, for the reason given below.
             // Because the method is async void, any exception thrown by ReloadData is not returned
             // to the caller.
             await Task.Delay(120);

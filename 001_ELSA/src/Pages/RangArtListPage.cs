@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 
 using ELSA.Entities;
-using ELSA.Pages;
 using ELSA.PageModels;
 using ELSA.Views;
 

@@ -2,7 +2,6 @@ using Xamarin.Forms;
 
 using ELSA.Entities;
 using ELSA.Entities.Helper;
-using ELSA.Pages;
 using ELSA.PageModels;
 using ELSA.Tools;
 using ELSA.Views;

@@ -56,7 +56,7 @@ namespace ELSA.PageModels.Selection
 				// _tiere is filled anew on each reload, so each matching record is listed once.
 				_tiere.Clear();
 				foreach (var item in _databaseService.GetConnection().Table<ResourceTiere>().Where(v => v.Name.Equals(tierName)))
-					_tiere.Add((IEntity)item);
+					_tiere.Add(item);
 				
 				ShouldShowSaveOpportunity = true;
 			}
