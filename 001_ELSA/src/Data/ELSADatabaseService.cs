@@ -164,38 +164,38 @@ namespace ELSA.Data
 			{
 				case "Pflanzung":
 				case "Pflanzen":
-				case "Aussaat":
+				case ActionAussaat.DBKEY:
 					DeleteAussaatAction(buchung);
 					break;
-				case "Beregnung":
+				case ActionBeregnung.DBKEY:
 				case "Bewässerung":
 					DeleteBeregnungAction(buchung);
 					break;
-				case "Düngen":
+				case ActionDuengen.DBKEY:
 					DeleteDuengenAction(buchung);
 					break;
-				case "Ernte":
+				case ActionErnte.DBKEY:
 				case "Lese":
 					DeleteErnteAction(buchung);
 					break;
-				case "Ertragsregulierung":
+				case ActionErtragsReg.DBKEY:
 					DeleteErtragsRegAction(buchung);
 					break;
-				case "Fertigation":
+				case ActionFertigation.DBKEY:
 					DeleteFertigationAction(buchung);
 					break;
-				case "Grünlandnutzung":
+				case ActionGLN.DBKEY:
 					DeleteGLNAction(buchung);
 					break;
 				case "Grünlandverbesserung":
-				case "GL Verbesserung":
-					DeleteGLVActionPageModel(buchung);
+				case ActionGLV.DBKEY:
+					DeleteGLVAction(buchung);
 					break;
-				case "Maschinen":
+				case ActionMaschinen.DBKEY:
 					DeleteMaschinenAction(buchung);
 					break;
-				case "PSM ausbringen":
-					DeletePSMActionPageModel(buchung);
+				case ActionPSM.DBKEY:
+					DeletePSMAction(buchung);
 					break;
 			}
 		}
@@ -259,7 +259,7 @@ namespace ELSA.Data
 			DeleteItem<ActionBuchung>(buchung.ID);
 		}
 
-		private void DeleteGLVActionPageModel(ActionBuchung buchung)
+		private void DeleteGLVAction(ActionBuchung buchung)
 		{
 			var actionGLV = GetConnection().Table<ActionGLV>().Where(v => v.BuchungId.Equals(buchung.ID));
 			if (actionGLV.Count() > 0)
@@ -302,7 +302,7 @@ namespace ELSA.Data
 			DeleteItem<ActionBuchung>(buchung.ID);
 		}
 
-		private void DeletePSMActionPageModel(ActionBuchung buchung)
+		private void DeletePSMAction(ActionBuchung buchung)
 		{
 			var actionPSM = GetConnection().Table<ActionPSM>().Where(v => v.BuchungId.Equals(buchung.ID));
 			foreach (var item in actionPSM)

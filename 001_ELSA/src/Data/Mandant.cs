@@ -63,11 +63,11 @@ namespace ELSA.Data {
 			var liste = new List<Mandant> ();
 
 			var path = ELSADatabaseService.LibraryPath;
-			var dictEnumerator = Directory.EnumerateFiles (path);
+			var files = Directory.EnumerateFiles (path);
 
 			Console.Out.WriteLine ("searching path: "+path);
 
-			foreach (string file in dictEnumerator) {
+			foreach (string file in files) {
 				if(file.EndsWith(".sqlite")){
 					// Strips every "_E" in the file name, not only a suffix, so "X_E.sqlite" and
 					// "X.sqlite" yield the same id and appear twice.

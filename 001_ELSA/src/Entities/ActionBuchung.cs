@@ -32,8 +32,7 @@ namespace ELSA.Entities
             Flaeche = "100";
 
             // Needs Application.Current to be an App, or reading MandantName throws.
-            App a = Xamarin.Forms.Application.Current as App;
-            Mandant = a.MandantName;
+            Mandant = (Xamarin.Forms.Application.Current as App).MandantName;
         }
 
         /// <summary>
@@ -50,10 +49,9 @@ namespace ELSA.Entities
                 // Beginn "08:00" and Ende "10:30" give 2.5 hours. If Ende is before Beginn, the
                 // result is negative.
                 TimeSpan dauer = end - start;
-                double totalhours = dauer.TotalHours;
                 // The conversion uses the current culture, so the decimal separator can be "," as
                 // well as ".".
-                Dauer=totalhours+"";
+                Dauer=dauer.TotalHours+"";
             }
         }
 

@@ -66,10 +66,9 @@ namespace ELSA.Entities.Helper
                 var tsBeginn = TimeSpan.Parse(Beginn);
                 // An Ende earlier than Beginn gives a negative duration, e.g. 22:00 to 01:00 is
                 // -21 hours.
-                TimeSpan end = TimeSpan.Parse(Ende) - tsBeginn;
-                var totalHours = end.TotalHours;
+                TimeSpan dauer = TimeSpan.Parse(Ende) - tsBeginn;
                 // Stored as decimal hours in the current culture, e.g. 7:30 to 9:00 gives "1.5".
-                newMaschinenAktion.Dauer = "" + totalHours;
+                newMaschinenAktion.Dauer = "" + dauer.TotalHours;
             }
 
             return newMaschinenAktion;
@@ -101,8 +100,7 @@ namespace ELSA.Entities.Helper
                 if (Beginn == null) Beginn = default(DateTime).ToString("HH:mm");
                 DateTime start = Convert.ToDateTime(existingAction.Beginn);
                 TimeSpan dauer = TimeSpan.FromHours(Convert.ToDouble(existingAction.Dauer));
-                DateTime ende = start + dauer;
-                Ende = (ende).ToString("HH:mm");
+                Ende = (start + dauer).ToString("HH:mm");
 
             }
 			catch (Exception)
@@ -127,9 +125,8 @@ namespace ELSA.Entities.Helper
             if (!string.IsNullOrEmpty(Beginn) && !string.IsNullOrEmpty(Ende))
             {
                 var tsBeginn = TimeSpan.Parse(Beginn);
-                TimeSpan end = TimeSpan.Parse(Ende) - tsBeginn;
-                var totalHours = end.TotalHours;
-                newMitarbeiterAktion.Dauer = "" + totalHours;
+                TimeSpan dauer = TimeSpan.Parse(Ende) - tsBeginn;
+                newMitarbeiterAktion.Dauer = "" + dauer.TotalHours;
             }
 
             return newMitarbeiterAktion;

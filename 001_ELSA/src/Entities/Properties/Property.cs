@@ -150,23 +150,21 @@ namespace ELSA.Entities.Properties
                     // separator, then formatted in de-DE. For example, "1234,5" with "{0:N2}"
                     // gives "1.234,50".
                     CultureInfo culture = new CultureInfo("de-DE");
-                    NumberFormatInfo num = new NumberFormatInfo();
-                    num.NumberDecimalSeparator = ",";
-                    num.NumberGroupSeparator = ".";
-                    num.NumberGroupSizes = new int[] { 3 };
+                    NumberFormatInfo numberFormat = new NumberFormatInfo();
+                    numberFormat.NumberDecimalSeparator = ",";
+                    numberFormat.NumberGroupSeparator = ".";
+                    numberFormat.NumberGroupSizes = new int[] { 3 };
 
                     // This throws on text that is not a number. The call does not go through
                     // IsValid first.
-                    double formatValue = Convert.ToDouble(Value, num);
-                    string s = string.Format(culture, this.DisplayFormat, formatValue);
-                    return s;
+                    double formatValue = Convert.ToDouble(Value, numberFormat);
+                    return string.Format(culture, this.DisplayFormat, formatValue);
 
                 }
             }
             // For any other type, or an empty decimal, the raw string is inserted into
             // DisplayFormat as it is.
-            string result = string.Format(this.DisplayFormat, this.Value);
-            return result;
+            return string.Format(this.DisplayFormat, this.Value);
 
         }
 
@@ -176,16 +174,16 @@ namespace ELSA.Entities.Properties
             // accepted.
             if (Type == PropertyType.Number || Type == PropertyType.Decimal || Type == PropertyType.FormattedGenericDecimal)
             {
-                NumberFormatInfo num = new NumberFormatInfo();
-                num.NumberDecimalSeparator = ",";
-                num.NumberGroupSeparator = ".";
-                num.NumberGroupSizes = new int[] { 3 };
+                NumberFormatInfo numberFormat = new NumberFormatInfo();
+                numberFormat.NumberDecimalSeparator = ",";
+                numberFormat.NumberGroupSeparator = ".";
+                numberFormat.NumberGroupSizes = new int[] { 3 };
                 Tools.Helper.WriteDeviceLogging("Property.IsValid().Convert.ToDouble faild: Ungültiger Eingabewert \"value=" + val + "\"", "ELSA-mobile", Tools.MsgType.MSG);
                 try
                 {
                     // This accepts the same separators used for display, so "1.000,5" parses as
                     // 1000.5. A null val gives 0.
-                    double number = Convert.ToDouble(val, num);
+                    double number = Convert.ToDouble(val, numberFormat);
                     // The limits are inclusive ints, while the parsed number may have a fraction.
                     if (number < MinValue || number > MaxValue)
                     {
