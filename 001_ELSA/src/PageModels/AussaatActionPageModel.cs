@@ -53,7 +53,7 @@ namespace ELSA.PageModels
                 // With no data, the first entry with status "TMP" and activity "Aussaat" is
                 // resumed; query order decides which one when several exist, and only the first is
                 // taken.
-                var q = _dataService.GetConnection().Table<ActionBuchung>().Where(v => v.Status.Equals("TMP") && v.Taetigkeit.Equals("Aussaat"));
+                var q = _dataService.GetConnection().Table<ActionBuchung>().Where(v => v.Status.Equals("TMP") && v.Taetigkeit.Equals(ActionAussaat.DBKEY));
                 ActionBuchung lastAction = null;
                 foreach (var a in q)
                 {                        
@@ -72,7 +72,7 @@ namespace ELSA.PageModels
             base.Init(data);
             if (Buchung == null)
             {
-                Buchung = new ActionBuchung("Aussaat");
+                Buchung = new ActionBuchung(ActionAussaat.DBKEY);
             }
             else
             {
@@ -94,9 +94,9 @@ namespace ELSA.PageModels
                         var schlag = _dataService.GetConnection().Table<ResourceSchlag>().Where(v => v.Ident.Equals(ident)).FirstOrDefault();
                         if (schlag != null && rang >= _dataService.GetNewRangForSchlag(schlag))
                         {
-                            var s2 = schlag.Clone();
-                            s2.Rang = rang;
-                            _schlaege.Add(s2);
+                            var rangSchlag = schlag.Clone();
+                            rangSchlag.Rang = rang;
+                            _schlaege.Add(rangSchlag);
                         }
                     }
                 }
@@ -122,10 +122,10 @@ namespace ELSA.PageModels
             }
 
             string beizeName = Action.Beize;
-            var q2 = _dataService.GetConnection().Table<ResourcePSM>().Where(v => v.Name.Equals(beizeName));
-            if (q2.Count() != 0)
+            var beizen = _dataService.GetConnection().Table<ResourcePSM>().Where(v => v.Name.Equals(beizeName));
+            if (beizen.Count() != 0)
             {
-                foreach (var psm in q2)
+                foreach (var psm in beizen)
                 {
                     _psm.Add(psm);
                 }
@@ -257,9 +257,9 @@ namespace ELSA.PageModels
 
                         foreach (ResourceSchlag s in _schlaege)
                         {
-                            var s2 = s.Clone();
-                            s2.Rang = _dataService.GetNewRangForSchlag(s2);
-                            newList.Add(s2);
+                            var newSchlag = s.Clone();
+                            newSchlag.Rang = _dataService.GetNewRangForSchlag(newSchlag);
+                            newList.Add(newSchlag);
                         }
 
                         _schlaege = newList;
@@ -434,8 +434,7 @@ namespace ELSA.PageModels
                     // entered.
                     if (!String.IsNullOrEmpty(Action.Zukauf))
                     {
-                        MengeSelection selection = new MengeSelection(Action.Zukauf, Action.Einheit, Action.PROHA);
-                        model.Selection = selection;
+                        model.Selection = new MengeSelection(Action.Zukauf, Action.Einheit, Action.PROHA);
                     }
 
                     PushPageModel<MengeSelectionPageModel>(model);
@@ -708,16 +707,16 @@ namespace ELSA.PageModels
 
             Buchung.Schlag = schlagText;
 
-            double tmp = 0;
+            double groesse = 0;
             foreach (ResourceSchlag sl in _schlaege)
             {
                 // Sizes that cannot be parsed are skipped and count as 0. With "2.5", "x" and "1"
                 // the total is 3.5, assuming a culture with "." as the decimal separator.
-                try { tmp += Convert.ToDouble(sl.Groesse); }
+                try { groesse += Convert.ToDouble(sl.Groesse); }
                 catch (FormatException) { Console.WriteLine("Format expection for schlag size"); }
                  
             }
-            Buchung.Groesse = "" + tmp;
+            Buchung.Groesse = "" + groesse;
         }
 
         public void SelectFlaeche(string val)
@@ -756,8 +755,7 @@ namespace ELSA.PageModels
             }
             else
             {
-                Property schlagProperty = new Property("Schläge", schlagval, PropertyType.Generic, SelectSchlaege);
-                schlagProperties.Add(schlagProperty);
+                schlagProperties.Add(new Property("Schläge", schlagval, PropertyType.Generic, SelectSchlaege));
                 // The rootstock row appears only in vineyard mode and only after fields have been
                 // chosen.
                 if (appMode == App.AppMode.Wein)
@@ -816,10 +814,10 @@ namespace ELSA.PageModels
                 {
                     // The unit comes from the first selected product when there is one, otherwise
                     // from the stored BEinh value.
-                    string boptions = _psm.Count > 0 ? (_psm[0] as ResourcePSM).Einheit : Action.BEinh;
+                    string beizEinheit = _psm.Count > 0 ? (_psm[0] as ResourcePSM).Einheit : Action.BEinh;
                     Property bmenge = new Property("Menge des Beizmittels", Action.BMenge, PropertyType.Decimal, new Command((v) => { Action.BMenge = (string)v; }));
                     bmenge.MinValue = 0; bmenge.MaxValue = 99999;
-                    bmenge.DisplayFormat = "{0:###,##0.##} " + boptions;
+                    bmenge.DisplayFormat = "{0:###,##0.##} " + beizEinheit;
                     kulturenGroup.Add(bmenge);
                 }
                 Property koerner = new Property("Körner/m²", Action.Koerner, PropertyType.Decimal, new Command((v) => { Action.Koerner = (string)v; }));
@@ -893,21 +891,20 @@ namespace ELSA.PageModels
         {
             string tsString = DateUtils.TimeSpanToString(ts);
             // A begin after the end raises the end to it, so the duration never turns negative.
-            TimeSpan oldTs = string.IsNullOrEmpty(Buchung.Ende) ? ts : TimeSpan.Parse(Buchung.Ende);
+            TimeSpan endTime = string.IsNullOrEmpty(Buchung.Ende) ? ts : TimeSpan.Parse(Buchung.Ende);
             Buchung.Beginn = tsString;
-            if (oldTs.CompareTo(ts) < 0) Buchung.Ende = tsString;
+            if (endTime.CompareTo(ts) < 0) Buchung.Ende = tsString;
         }
         public void EndTimeSelected(TimeSpan endTime)
         {
-            TimeSpan ts = TimeSpan.Parse(Buchung.Beginn);
+            TimeSpan beginTime = TimeSpan.Parse(Buchung.Beginn);
             // An end time before the start is raised to the start, for example start 08:00 and
             // chosen end 07:30 stores 08:00.
-            if (endTime.CompareTo(ts) < 0) {
-                endTime = ts;
+            if (endTime.CompareTo(beginTime) < 0) {
+                endTime = beginTime;
             }
             
-             string tsString = DateUtils.TimeSpanToString(endTime);
-            Buchung.Ende = tsString;
+            Buchung.Ende = DateUtils.TimeSpanToString(endTime);
         }
 
         string EigenString()

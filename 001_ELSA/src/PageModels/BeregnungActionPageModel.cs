@@ -33,7 +33,7 @@ namespace ELSA.PageModels
             if (data == null)
             {
                 //look if we have a "preparation" record
-                var bookings = (_dataService.GetConnection()).Table<ActionBuchung>().Where(v => v.Status.Equals("TMP") && v.Taetigkeit == "Beregnung");
+                var bookings = (_dataService.GetConnection()).Table<ActionBuchung>().Where(v => v.Status.Equals("TMP") && v.Taetigkeit == ActionBeregnung.DBKEY);
 
                 ActionBuchung booking = null;
                 if (bookings.Count() >= 0)
@@ -61,7 +61,7 @@ namespace ELSA.PageModels
             // supplied one.
             if (Buchung == null)
             {
-                Buchung = new ActionBuchung("Beregnung");
+                Buchung = new ActionBuchung(ActionBeregnung.DBKEY);
             }
             else
             {
@@ -269,8 +269,7 @@ namespace ELSA.PageModels
 				endTime = beginTime;
 			}
 
-			string value = DateUtils.TimeSpanToString(endTime);
-			Buchung.Ende = value;
+			Buchung.Ende = DateUtils.TimeSpanToString(endTime);
 		}
 
 
@@ -362,29 +361,29 @@ namespace ELSA.PageModels
 
 
 			//Ers the block where we put the booking-units...
-			var g1 = new PropertyGroup("Zeitraum");
+			var zeitraumGroup = new PropertyGroup("Zeitraum");
 			//								 name		   details		 type									  callback
-			g1.Add("Datum", Buchung.Datum, PropertyType.Date, new Command<object>(dt =>
+			zeitraumGroup.Add("Datum", Buchung.Datum, PropertyType.Date, new Command<object>(dt =>
 			{
 				Buchung.Datum = ((DateTime)dt).ToString(ELSA.App.DateFormat);
 			}));
 
-			g1.Add("Beginn", Buchung.Beginn, PropertyType.Time, new Command<object>(s =>
+			zeitraumGroup.Add("Beginn", Buchung.Beginn, PropertyType.Time, new Command<object>(s =>
 			{
 				BeginTimeSelected((TimeSpan)s);
 			}));
 			// The end time row is hidden when sl_mode is set.
 			if (!sl_mode)
 			{
-				g1.Add("Ende", Buchung.Ende, PropertyType.Time, new Command<object>(s =>
+				zeitraumGroup.Add("Ende", Buchung.Ende, PropertyType.Time, new Command<object>(s =>
 			  {
 				  EndTimeSelected((TimeSpan)s);
 			  }));
 			}
 
-			PropertyGroups.Add(g1);
+			PropertyGroups.Add(zeitraumGroup);
 			//Schlaege, Teilschlaege
-			var g2 = new PropertyGroup("Schläge");
+			var schlagGroup = new PropertyGroup("Schläge");
 
 			var schlaege = Buchung.Schlag;
 			// Without chosen fields a required button row is shown, whose missing-value message
@@ -392,14 +391,14 @@ namespace ELSA.PageModels
 			if (string.IsNullOrEmpty(schlaege))
 			{
 				//We need to create an item to take in the schlaege
-				var p1 = new Property("", "Schläge auswählen ...", PropertyType.Button, SelectSchlaege);
-				p1.IsRequired = true;
-				p1.MissingValueErrorMessage = "Kein Schlag gewählt";
-				g2.Add(p1);
+				var selectSchlaegeProperty = new Property("", "Schläge auswählen ...", PropertyType.Button, SelectSchlaege);
+				selectSchlaegeProperty.IsRequired = true;
+				selectSchlaegeProperty.MissingValueErrorMessage = "Kein Schlag gewählt";
+				schlagGroup.Add(selectSchlaegeProperty);
 			}
 			else
 			{
-				g2.Add("Schläge", schlaege, PropertyType.Generic, SelectSchlaege);
+				schlagGroup.Add("Schläge", schlaege, PropertyType.Generic, SelectSchlaege);
 			}
 			var flaeche = new Property("Teilfläche", Buchung.Flaeche, PropertyType.Number, new Command<object>(v =>
 			{
@@ -413,30 +412,30 @@ namespace ELSA.PageModels
 			//Only show Teilfläche if we really selected a Schlag
 			if (!string.IsNullOrEmpty(Buchung.Schlag))
 			{
-				g2.Add(flaeche);
+				schlagGroup.Add(flaeche);
 			}
-			PropertyGroups.Add(g2);
+			PropertyGroups.Add(schlagGroup);
 
 
 			//MitarbeiterSection
-			var g3 = new PropertyGroup("Mitarbeiter");
+			var mitarbeiterGroup = new PropertyGroup("Mitarbeiter");
 			// The staff button only appears while no names are stored; otherwise each selected
 			// person gets its own row.
 			if (string.IsNullOrEmpty(Buchung.Name))
 			{
-				g3.Add("", "Mitarbeiter auswählen ...", PropertyType.Button, SelectMitarbeiter);
+				mitarbeiterGroup.Add("", "Mitarbeiter auswählen ...", PropertyType.Button, SelectMitarbeiter);
 			}
 			else
 			{
 				foreach (ResourceMitarbeiter mitarbeiter in _mitarbeiter)
 				{
-					g3.Add("Mitarbeiter", mitarbeiter.Name, PropertyType.Generic, SelectMitarbeiter);
+					mitarbeiterGroup.Add("Mitarbeiter", mitarbeiter.Name, PropertyType.Generic, SelectMitarbeiter);
 				}
 			}
-			PropertyGroups.Add(g3);
+			PropertyGroups.Add(mitarbeiterGroup);
 
 			//Eigentliche Beregnung
-			var g4 = new PropertyGroup(curApp.StringManager.Value("Beregnung", appMode));
+			var beregnungGroup = new PropertyGroup(curApp.StringManager.Value("Beregnung", appMode));
 			var m = new Property("Wassermenge (mm)", (Action.Menge ?? ""), PropertyType.Decimal, new Command<object>(v =>
 			{
 				WasserSelected((string)v);
@@ -447,23 +446,23 @@ namespace ELSA.PageModels
 			m.MaxValue = 99999;
 			m.DisplayFormat = "{0:###,##0.###}";
 
-			g4.Add(m);
+			beregnungGroup.Add(m);
 
 			// The irrigation method is asked only in vineyard mode.
 			if (appMode == App.AppMode.Wein)
 			{
-				g4.Add("Bewässerungsart", Action.Beregnungsart, PropertyType.Options, SelectArt);
+				beregnungGroup.Add("Bewässerungsart", Action.Beregnungsart, PropertyType.Options, SelectArt);
 			}
 
-			PropertyGroups.Add(g4);
+			PropertyGroups.Add(beregnungGroup);
 
 			//And finally create the comment section
-			var g5 = new PropertyGroup("Bemerkungen");
-			g5.Add("Bemerkung", Buchung.Buchungsbemerkung, PropertyType.Text, new Command<object>(v =>
+			var bemerkungenGroup = new PropertyGroup("Bemerkungen");
+			bemerkungenGroup.Add("Bemerkung", Buchung.Buchungsbemerkung, PropertyType.Text, new Command<object>(v =>
 			{
 				BemerkungSelected((string)v);
 			}));
-			PropertyGroups.Add(g5);
+			PropertyGroups.Add(bemerkungenGroup);
 		}
 
 		void UpdateMitarbeiterText()

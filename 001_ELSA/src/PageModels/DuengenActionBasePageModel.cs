@@ -152,9 +152,9 @@ namespace ELSA.PageModels
 						action.Schlag = Buchung.Schlag;
 						_dataService.SaveItem (action);
 					}
-				} catch (SQLiteException msg) {
-					Console.WriteLine ("Message: " + msg);
-					_message = msg.ToString ();
+				} catch (SQLiteException exc) {
+					Console.WriteLine ("Message: " + exc);
+					_message = exc.ToString ();
 					DisplayError.Execute (_message);
 				}
 			}
@@ -236,8 +236,7 @@ namespace ELSA.PageModels
 			if (endTime.CompareTo (start) < 0) {
 				endTime = start;
 			}
-			string time = DateUtils.TimeSpanToString (endTime);
-			Buchung.Ende = time;
+			Buchung.Ende = DateUtils.TimeSpanToString (endTime);
 		}
 
 		public void FinishedEditDuenger(DuengerSelection selection, int index) {
@@ -324,7 +323,7 @@ namespace ELSA.PageModels
 			}));
 			// In Wein mode the Fertigation form hides the end time (and BBCH below); sl_mode hides
 			// it too.
-			if (appMode != App.AppMode.Wein || !string.Equals(key, "Fertigation")) {
+			if (appMode != App.AppMode.Wein || !string.Equals(key, ActionFertigation.DBKEY)) {
 				if (!sl_mode) {
 					pgZeit.Add ("Ende", Buchung.Ende, PropertyType.Time, new Command (s => {
 						EndTimeSelected ((TimeSpan)s);
@@ -333,15 +332,15 @@ namespace ELSA.PageModels
 			}
 			PropertyGroups.Add (pgZeit);
 
-			var info = new PropertyGroup ("Schläge");
+			var schlagGroup = new PropertyGroup ("Schläge");
 			var s = Buchung.Schlag;
 			if (String.IsNullOrEmpty(s)) {
-				var sep = new Property("", "Schläge auswählen ...", PropertyType.Button, SelectSchlaege);
-				sep.IsRequired = true;
-				sep.MissingValueErrorMessage = "Kein Schlag gewählt";
-				info.Add (sep);
+				var selectSchlaegeProperty = new Property("", "Schläge auswählen ...", PropertyType.Button, SelectSchlaege);
+				selectSchlaegeProperty.IsRequired = true;
+				selectSchlaegeProperty.MissingValueErrorMessage = "Kein Schlag gewählt";
+				schlagGroup.Add (selectSchlaegeProperty);
 			} else {
-				info.Add("Schläge", s, PropertyType.Generic, SelectSchlaege);
+				schlagGroup.Add("Schläge", s, PropertyType.Generic, SelectSchlaege);
 			}
 		
 			var flaecheProp = new Property ("Teilfläche", Buchung.Flaeche, PropertyType.Number, new Command (v => {
@@ -351,18 +350,18 @@ namespace ELSA.PageModels
 			flaecheProp.MinValue = 1;
 			flaecheProp.MaxValue = 100;
 			if (!String.IsNullOrEmpty (Buchung.Schlag)) {
-				info.Add (flaecheProp);
+				schlagGroup.Add (flaecheProp);
 			}
 			Command bbchCmd = new Command(v => {
 				BBCHSelected((string)v);
 			});
 
 			if (!String.IsNullOrEmpty (Buchung.Schlag)) {
-				if (appMode != App.AppMode.Wein || !string.Equals (key, "Fertigation")) {
-					info.Add ("BBCH", Buchung.BBCH ?? "setzen", PropertyType.Number, bbchCmd);
+				if (appMode != App.AppMode.Wein || !string.Equals (key, ActionFertigation.DBKEY)) {
+					schlagGroup.Add ("BBCH", Buchung.BBCH ?? "setzen", PropertyType.Number, bbchCmd);
 				}
 			}
-			PropertyGroups.Add (info);
+			PropertyGroups.Add (schlagGroup);
 
 
 			var mitarbeiter = new PropertyGroup ("Mitarbeiter");

@@ -44,7 +44,7 @@ namespace ELSA.PageModels
             if (data == null)
             {
                 // check if we have an unfinished buchung of this type saved as TMP
-                var tmpBuchungen = _dataService.GetConnection().Table<ActionBuchung>().Where(v => v.Status.Equals("TMP") && v.Taetigkeit == "Ernte");
+                var tmpBuchungen = _dataService.GetConnection().Table<ActionBuchung>().Where(v => v.Status.Equals("TMP") && v.Taetigkeit == ActionErnte.DBKEY);
                 ActionBuchung buchung = null;
                 if (tmpBuchungen.Count() >= 0) { foreach (ActionBuchung b in tmpBuchungen) { buchung = b; break;} };
                 if (buchung != null) {
@@ -59,7 +59,7 @@ namespace ELSA.PageModels
             }
             // Fallback so later steps never see a null Buchung. An ActionErnte is looked up only
             // for an existing Buchung.
-            if( Buchung == null) Buchung = new ActionBuchung("Ernte");
+            if( Buchung == null) Buchung = new ActionBuchung(ActionErnte.DBKEY);
             else
             {
                 var e = _dataService.GetConnection().Table<ActionErnte>().Where(v => v.BuchungId.Equals(Buchung.BuchungID));
@@ -75,8 +75,8 @@ namespace ELSA.PageModels
             }
 			// The stored quality is a Kuerzel. Loading the matching ResourceQualitaet rows lets
 			// the quality list open with the current choice already selected.
-			var qualitaetName = Ernte.Qualität;
-			foreach (var qualitaet in _dataService.GetConnection().Table<ResourceQualitaet>().Where(v => v.Kuerzel.Equals(qualitaetName)))
+			var qualitaetKuerzel = Ernte.Qualität;
+			foreach (var qualitaet in _dataService.GetConnection().Table<ResourceQualitaet>().Where(v => v.Kuerzel.Equals(qualitaetKuerzel)))
 			{
 				_qualitaeten.Add (qualitaet);
 			}
@@ -303,7 +303,6 @@ namespace ELSA.PageModels
         {
         
 			var app = Xamarin.Forms.Application.Current as App;
-            App.AppMode mode = app.Mode;
 
             this.PropertyGroups = new ObservableCollection<PropertyGroup>();
         
@@ -444,8 +443,7 @@ namespace ELSA.PageModels
 
                     if( !string.IsNullOrEmpty(Ernte.Menge))
                     {
-                        ErnteMengeSelection sel = new ErnteMengeSelection(Ernte.Menge, Ernte.Einheit, Ernte.PROHA);
-                        p.Selection = sel;
+                        p.Selection = new ErnteMengeSelection(Ernte.Menge, Ernte.Einheit, Ernte.PROHA);
                     }
                     
                     this.PushPageModel<ErnteMengeSelectionPageModel> (p);
@@ -532,8 +530,7 @@ namespace ELSA.PageModels
             {
                 endTime = selectedStartTime;
             }
-            String timeStr = DateUtils.TimeSpanToString(endTime);
-            Buchung.Ende = timeStr;
+            Buchung.Ende = DateUtils.TimeSpanToString(endTime);
         }
 
 		/// <summary>

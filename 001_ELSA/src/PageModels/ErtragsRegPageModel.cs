@@ -45,7 +45,7 @@ namespace ELSA.PageModels
         // Without data, an unfinished "TMP" booking of this activity is resumed so a half-filled
         // form survives leaving the page; only the first match is used.
         var existBuchungen = _dataService.GetConnection().Table<ActionBuchung>()
-          .Where(v => v.Status.Equals("TMP") && v.Taetigkeit == "Ertragsregulierung");
+          .Where(v => v.Status.Equals("TMP") && v.Taetigkeit == ActionErtragsReg.DBKEY);
         ActionBuchung existBuchung = null;
         // Count() is never negative, so this check always passes; an empty query simply leaves
         // existBuchung null.
@@ -68,7 +68,7 @@ namespace ELSA.PageModels
       // Base Init may leave Buchung null; a fresh booking is then created and no stored action can
       // belong to it.
       if (this.Buchung == null)
-        this.Buchung = new ActionBuchung("Ertragsregulierung");
+        this.Buchung = new ActionBuchung(ActionErtragsReg.DBKEY);
       else
       {
         // At most one action row is expected per booking; if several match, the first one is
@@ -358,7 +358,6 @@ namespace ELSA.PageModels
     public override void ReloadData()
     {
       PropertyGroups = new ObservableCollection<PropertyGroup>();
-      var mode = ((App)App.Current).Mode;
 
       PropertyGroups = new ObservableCollection<PropertyGroup>();
 
@@ -394,8 +393,7 @@ namespace ELSA.PageModels
       }
       else
       {
-        Property p = new Property("Schläge", schlagString, PropertyType.Generic, SelectSchlaege);
-        schlagGroup.Add(p);
+        schlagGroup.Add(new Property("Schläge", schlagString, PropertyType.Generic, SelectSchlaege));
       }
       // The share of the area is entered in percent from 1 to 100 and is offered only after at
       // least one plot is chosen.
@@ -511,8 +509,7 @@ namespace ELSA.PageModels
         endTime = backendBeginn;
       }
 
-      string endStrg = DateUtils.TimeSpanToString(endTime);
-      Buchung.Ende = endStrg;
+      Buchung.Ende = DateUtils.TimeSpanToString(endTime);
 
     }
 

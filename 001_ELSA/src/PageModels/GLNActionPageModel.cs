@@ -40,7 +40,7 @@ namespace ELSA.PageModels
             {
                 // With no data passed in, a draft (status TMP) of this activity type is resumed if
                 // one exists; only the first match is taken, and further drafts are ignored.
-                var query = _dataService.GetConnection().Table<ActionBuchung>().Where(v => v.Status.Equals("TMP") && v.Taetigkeit == "Grünlandnutzung");
+                var query = _dataService.GetConnection().Table<ActionBuchung>().Where(v => v.Status.Equals("TMP") && v.Taetigkeit == ActionGLN.DBKEY);
 
                 ActionBuchung tempBuchung = null;
 
@@ -69,17 +69,17 @@ namespace ELSA.PageModels
 
             if (Buchung == null)
             {
-                Buchung = new ActionBuchung("Grünlandnutzung");
+                Buchung = new ActionBuchung(ActionGLN.DBKEY);
             }
             else
             {
                 // An existing booking loads its action row by BuchungId; if several rows match,
                 // the first one is used.
-                var query2 = _dataService.GetConnection().Table<ActionGLN>().Where(v => v.BuchungId.Equals(Buchung.BuchungID));
+                var glnRows = _dataService.GetConnection().Table<ActionGLN>().Where(v => v.BuchungId.Equals(Buchung.BuchungID));
 
-                if (query2.Count() > 0)
+                if (glnRows.Count() > 0)
                 {
-                    Action = query2.First<ActionGLN>();
+                    Action = glnRows.First<ActionGLN>();
                 }
             }
             if (Action == null)
@@ -145,8 +145,8 @@ namespace ELSA.PageModels
             // already marked.
             var nutzformName = Action.Nutzform;
 
-            var query4 = _dataService.GetConnection().Table<ResourceNutzform>().Where(v => v.Name.Equals(nutzformName));
-            foreach (ResourceNutzform nutzform in query4)
+            var nutzformen = _dataService.GetConnection().Table<ResourceNutzform>().Where(v => v.Name.Equals(nutzformName));
+            foreach (ResourceNutzform nutzform in nutzformen)
             {
                 _nutzungsFormen.Add(nutzform);
             }
@@ -335,8 +335,7 @@ namespace ELSA.PageModels
             }
             else
             {
-                CultureInfo provider = CultureInfo.InvariantCulture;
-                DateTime endDate = DateTime.ParseExact(Action.Ende, App.DateFormat, provider);
+                DateTime endDate = DateTime.ParseExact(Action.Ende, App.DateFormat, CultureInfo.InvariantCulture);
 
                 int intEndDate = endDate.Year * 10000 + endDate.Month * 100 + endDate.Day;
 
@@ -587,8 +586,7 @@ namespace ELSA.PageModels
             {
                 endTime = tempStartTime;
             }
-            var endTimeStr = DateUtils.TimeSpanToString(endTime);
-            Buchung.Ende = endTimeStr;
+            Buchung.Ende = DateUtils.TimeSpanToString(endTime);
         }
 
         private void UpdateMitarbeiterText()
@@ -603,29 +601,29 @@ namespace ELSA.PageModels
             Buchung.Name = t;
         }
 
-        private void EditTier(int id)
+        private void EditTier(int index)
         {
             TiereSelectionPageModel model = new TiereSelectionPageModel(_dataService);
             TierSelection selection = null;
             // An index inside the list edits an existing animal; an index equal to the count adds
             // a new one. The selection id counts from 1, one above the list index.
-            if (id < Tiere.Count)
+            if (index < Tiere.Count)
             {
                 selection = new TierSelection();
                 selection.Tierart = new ResourceTiere();
-                selection.Tierart.Name = Tiere[id].TierName;
-                selection.Anzahl = Tiere[id].TierAnzahl;
-                selection.id = id + 1;
+                selection.Tierart.Name = Tiere[index].TierName;
+                selection.Anzahl = Tiere[index].TierAnzahl;
+                selection.id = index + 1;
             }
             else
             {
                 selection = new TierSelection();
-                selection.id = id + 1;
+                selection.id = index + 1;
             }
             model.Selection = selection;
             model.SelectionFinished = new Command<TierSelection>((TierSelection tierSelection) =>
             {
-                FinishedEditTier(tierSelection, id);
+                FinishedEditTier(tierSelection, index);
                 PopPageModel();
             });
             this.PushPageModel<TiereSelectionPageModel>(model);

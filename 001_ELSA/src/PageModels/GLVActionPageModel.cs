@@ -29,7 +29,7 @@ namespace ELSA.PageModels
 			if(data == null) {
 
 				// Edit last Buchung if existing
-				var q = _dataService.GetConnection().Table<ActionBuchung>().Where(v => v.Status.Equals("TMP") && v.Taetigkeit == "GL Verbesserung");
+				var q = _dataService.GetConnection().Table<ActionBuchung>().Where(v => v.Status.Equals("TMP") && v.Taetigkeit == ActionGLV.DBKEY);
 				// The query has no ordering, so "last" is whatever row the table enumeration
 				// yields last; every match is walked to reach it.
 				ActionBuchung lastBuchung = null;
@@ -50,7 +50,7 @@ namespace ELSA.PageModels
 			// supplied one; a fresh entry is then tagged with the same activity name the resume
 			// query filters on.
 			if(Buchung==null){
-				Buchung = new ActionBuchung ("GL Verbesserung");
+				Buchung = new ActionBuchung (ActionGLV.DBKEY);
 			}else{	// with Schlag info
 				// An existing entry may already have its GLV detail row; only the first match is
 				// used, and without one a new ActionGLV is created below.
@@ -211,22 +211,22 @@ namespace ELSA.PageModels
 
 		void SchlaegeSelected(List<IEntity> schlaege)
 		{
-			var schlag = "";
+			var schlagText = "";
 			foreach(ResourceSchlag s in schlaege) {
 				Console.WriteLine ("Schlag selected: " + s.Name);
 				// Each field becomes "Ident(Rang);", e.g. two fields give "A(1);B(2);" before the
 				// trailing separator is cut off.
-				schlag = schlag + s.Ident + "(" + s.Rang + ");";
+				schlagText = schlagText + s.Ident + "(" + s.Rang + ");";
 			}
 
 			_schlaege = schlaege;
 
 			// An empty selection yields "", which is stored as is and brings back the "select
 			// fields" button.
-			if(schlag.Length>1){
-				schlag = schlag.Remove (schlag.Length - 1);
+			if(schlagText.Length>1){
+				schlagText = schlagText.Remove (schlagText.Length - 1);
 			}
-			Buchung.Schlag = schlag;
+			Buchung.Schlag = schlagText;
 
 			var totalSize = 0.0; //hectar
 			foreach(ResourceSchlag s in _schlaege){			
@@ -334,8 +334,8 @@ namespace ELSA.PageModels
 			}
 			PropertyGroups.Add (mitarbeiterGroup);
 
-            var tractorGroup = new PropertyGroup ("Verbesserung / Nachsaat");
-			tractorGroup.Add("Verbesserung", Action.Verbesserung, PropertyType.Text, new Command (v => {
+            var verbesserungGroup = new PropertyGroup ("Verbesserung / Nachsaat");
+			verbesserungGroup.Add("Verbesserung", Action.Verbesserung, PropertyType.Text, new Command (v => {
 				VerbesserungSelected ((string)v);
 			}));
 
@@ -346,12 +346,12 @@ namespace ELSA.PageModels
 			property.MinValue = 0;
 			property.MaxValue = 99999;
 			property.DisplayFormat = "{0:###,##0.##}";
-			tractorGroup.Add (property);
+			verbesserungGroup.Add (property);
 
-			tractorGroup.Add ("Bemerkung", Buchung.TaetBemerkung, PropertyType.Text, new Command<string> (v => {
+			verbesserungGroup.Add ("Bemerkung", Buchung.TaetBemerkung, PropertyType.Text, new Command<string> (v => {
 				Buchung.TaetBemerkung = v;
 			}));
-			PropertyGroups.Add (tractorGroup);
+			PropertyGroups.Add (verbesserungGroup);
 
 			// The care section, with its second remark and method, is not offered in Oeko mode.
 			if(mode != App.AppMode.Oeko){
@@ -386,22 +386,21 @@ namespace ELSA.PageModels
 				endTime = startTime;
 			}
 
-			var valText1 = ELSA.Utils.DateUtils.TimeSpanToString (endTime);
-			Buchung.Ende = valText1;
+			Buchung.Ende = ELSA.Utils.DateUtils.TimeSpanToString (endTime);
 		}
 
 
 		void UpdateMitarbeiterText(){
-			var mdn = "";
+			var nameText = "";
 			foreach(ResourceMitarbeiter m in _mitarbeiter) {
-				mdn = mdn + m.Name + ";";				
+				nameText = nameText + m.Name + ";";				
 			}
 			// A single name leaves "X;", whose length is above 1, so the trailing separator is
 			// removed; no workers give an empty name and the select button again.
-			if(mdn.Length>1){
-				mdn = mdn.Remove (mdn.Length - 1);
+			if(nameText.Length>1){
+				nameText = nameText.Remove (nameText.Length - 1);
 			}
-			Buchung.Name = mdn;
+			Buchung.Name = nameText;
 		}
 
 	}

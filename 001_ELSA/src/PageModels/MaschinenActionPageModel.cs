@@ -34,7 +34,7 @@ namespace ELSA.PageModels
             {
                 // With no data passed, the first stored draft ("TMP") of kind "Maschinen" is
                 // resumed, if one exists.
-                var dataQuery = _dataService.GetConnection().Table<ActionBuchung>().Where(v => v.Status.Equals("TMP") && v.Taetigkeit == "Maschinen");
+                var dataQuery = _dataService.GetConnection().Table<ActionBuchung>().Where(v => v.Status.Equals("TMP") && v.Taetigkeit == ActionMaschinen.DBKEY);
                 ActionBuchung currentBuchung = null;
                 if (dataQuery.Count() >= 0)
                 {
@@ -62,7 +62,7 @@ namespace ELSA.PageModels
             // "Maschinen" is started.
             if (Buchung == null)
             {
-                Buchung = new ActionBuchung("Maschinen");
+                Buchung = new ActionBuchung(ActionMaschinen.DBKEY);
             }
             else {
                 // For an existing Buchung, its machine action and all its detail rows are loaded
@@ -232,7 +232,7 @@ namespace ELSA.PageModels
 			this.PushPageModel<MaschinenSelectionPageModel>(newPageModel);
 		}
 
-		Command EditMitarbeiter_ { get; set; }
+		Command EditMitarbeiterCommand { get; set; }
 
 		public Command AddVerfahren {
 			get {
@@ -279,14 +279,13 @@ namespace ELSA.PageModels
 			else
 			{
 				action = selection.ToAction();
-				var oldAction = DetailActions[index];
 				// The replaced entry keeps the ID of the old one.
-				action.ID = oldAction.ID;
+				action.ID = DetailActions[index].ID;
 				DetailActions[index] = action;
 			}
 		}
 
-		void AddPSMResource(MaschinenSelection maschinenSelection)
+		void AddMaschinenDetail(MaschinenSelection maschinenSelection)
 		{
 			ActionMaschinenDetail action = new ActionMaschinenDetail();
 			action.Maschine = maschinenSelection.Maschine.Name;
@@ -326,9 +325,7 @@ namespace ELSA.PageModels
 				endTime = beginTime;
 			}
 
-			string endString = DateUtils.TimeSpanToString(endTime);
-
-			Buchung.Ende = endString;
+			Buchung.Ende = DateUtils.TimeSpanToString(endTime);
 
 		}
 
@@ -366,8 +363,7 @@ namespace ELSA.PageModels
 			else
 			{
 				action = selection.ToAction();
-				var oldAction = DetailActions[index];
-				action.ID = oldAction.ID;
+				action.ID = DetailActions[index].ID;
 				DetailActions[index] = action;
 
 				// store employee name in meta data
@@ -454,17 +450,17 @@ namespace ELSA.PageModels
 			///
 			PropertyGroup group = new PropertyGroup("Zeitraum");
 
-			var dateProp = group.Add("Datum", Buchung.Datum, PropertyType.Date, new Command<object>((dt)=>{
+			group.Add("Datum", Buchung.Datum, PropertyType.Date, new Command<object>((dt)=>{
 				Buchung.Datum = ((DateTime)dt).ToString(ELSA.App.DateFormat);
 			}));
-			var beginTimeProp = group.Add("Beginn", Buchung.Beginn, PropertyType.Time, new Command<object>((s) =>
+			group.Add("Beginn", Buchung.Beginn, PropertyType.Time, new Command<object>((s) =>
 			{
 				BeginTimeSelected((TimeSpan)s);
 			}));
 			// The end time field is left out when sl_mode is set.
 			if (!sl_mode)
 			{
-				var endTimeProp = group.Add("Ende", Buchung.Ende, PropertyType.Time, new Command<object>((s) =>
+				group.Add("Ende", Buchung.Ende, PropertyType.Time, new Command<object>((s) =>
 				{
 					EndTimeSelected((TimeSpan)s);
 				}));

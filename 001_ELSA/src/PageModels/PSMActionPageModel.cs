@@ -111,9 +111,9 @@ namespace ELSA.PageModels
 						Action.Schlag = Buchung.Schlag;
 						_dataService.SaveItem (Action);
 					}
-				} catch (SQLiteException msg) {
-					Console.WriteLine ("Message: " + msg);
-					_message = msg.ToString ();
+				} catch (SQLiteException exc) {
+					Console.WriteLine ("Message: " + exc);
+					_message = exc.ToString ();
 					DisplayError.Execute (_message);
 				}
 			}
@@ -241,26 +241,26 @@ namespace ELSA.PageModels
 			}
 			PropertyGroups.Add (pgZeit);
 
-			var info = new PropertyGroup ("Schläge");
+			var schlagGroup = new PropertyGroup ("Schläge");
 			if (String.IsNullOrEmpty(Buchung.Schlag)) {
-				var sep = new Property("", "Schläge auswählen ...", PropertyType.Button, SelectSchlaege);
-				sep.IsRequired = true;
-				sep.MissingValueErrorMessage = "Kein Schlag gewählt";
-				info.Add (sep);
+				var selectSchlaegeProperty = new Property("", "Schläge auswählen ...", PropertyType.Button, SelectSchlaege);
+				selectSchlaegeProperty.IsRequired = true;
+				selectSchlaegeProperty.MissingValueErrorMessage = "Kein Schlag gewählt";
+				schlagGroup.Add (selectSchlaegeProperty);
 			} else {
-				info.Add("Schläge", Buchung.Schlag, PropertyType.Generic, SelectSchlaege);
+				schlagGroup.Add("Schläge", Buchung.Schlag, PropertyType.Generic, SelectSchlaege);
 				var flaecheProp = new Property ("Teilfläche", Buchung.Flaeche, PropertyType.Number, new Command (v => {
 					Buchung.Flaeche = (string)v;
 				}));
 				flaecheProp.DisplayFormat = "{0} %";
 				flaecheProp.MinValue = 1;
 				flaecheProp.MaxValue = 100;
-				info.Add (flaecheProp);
-				info.Add ("BBCH", Buchung.BBCH ?? "setzen", PropertyType.Number, new Command(v => {
+				schlagGroup.Add (flaecheProp);
+				schlagGroup.Add ("BBCH", Buchung.BBCH ?? "setzen", PropertyType.Number, new Command(v => {
 					Buchung.BBCH = (string)v;
 				}));
 			}
-			PropertyGroups.Add (info);
+			PropertyGroups.Add (schlagGroup);
 
 			var mitarbeiter = new PropertyGroup ("Mitarbeiter");
 			if (string.IsNullOrEmpty(Buchung.Name)) {
