@@ -28,12 +28,12 @@ namespace ELSA.PageModels
             }
             _modes.Clear();
             
-                var item = new Theme();
-                var item2 = new Theme();
-                item.Name = "ELSA";
-                item2.Name = "Monochrome";
-                _modes.Add(item);
-                _modes.Add(item2);
+                var elsa = new Theme();
+                var monochrome = new Theme();
+                elsa.Name = "ELSA";
+                monochrome.Name = "Monochrome";
+                _modes.Add(elsa);
+                _modes.Add(monochrome);
             
         }
 

@@ -109,13 +109,13 @@ namespace ELSA.PageModels
 		private Command SelectStatus {
 			get {
 				return new Command (() => {
-					IDictionary i = new Hashtable ();
-					i.Add (Constants.TitleKey, "Status wählen");
-					i.Add (Constants.ValuesKey, Selection.StatusOptions);
-					i.Add (Constants.CallbackKey, new Command<string> ((Callback) => {
-						Selection.Status = Callback;
+					IDictionary args = new Hashtable ();
+					args.Add (Constants.TitleKey, "Status wählen");
+					args.Add (Constants.ValuesKey, Selection.StatusOptions);
+					args.Add (Constants.CallbackKey, new Command<string> ((status) => {
+						Selection.Status = status;
 					}));
-					ShowOptionsInUserInterface.Execute (i);
+					ShowOptionsInUserInterface.Execute (args);
 				});
 			}
 		}

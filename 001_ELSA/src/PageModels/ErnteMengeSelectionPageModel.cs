@@ -68,13 +68,13 @@ namespace ELSA.PageModels
 		private Command SelectEinheit {
 			get {
 				return new Command (() => {
-					IDictionary i = new Hashtable ();
-					i.Add (Constants.TitleKey, "Einheit wählen");
-					i.Add (Constants.ValuesKey, this.Selection.EinheitOptions);
-					i.Add (Constants.CallbackKey, new Command<string> ((Callback) => {
-						this.Selection.Einheit = Callback;
+					IDictionary args = new Hashtable ();
+					args.Add (Constants.TitleKey, "Einheit wählen");
+					args.Add (Constants.ValuesKey, this.Selection.EinheitOptions);
+					args.Add (Constants.CallbackKey, new Command<string> ((einheit) => {
+						this.Selection.Einheit = einheit;
 					}));
-					ShowOptionsInUserInterface.Execute (i);
+					ShowOptionsInUserInterface.Execute (args);
 				});
 			}
 		}

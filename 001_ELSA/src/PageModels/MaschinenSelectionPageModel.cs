@@ -49,12 +49,11 @@ namespace ELSA.PageModels
 		/// </summary>
 		public void Init (object data)
 		{
-			var app = (App)Application.Current; 
-			this.IsReadWrite = app._isEnabled;
+			this.IsReadWrite = ((App)Application.Current)._isEnabled;
 		
-			var halteCondition = (MaschinenSelectionPageModel)data;
-			this.MaschinenSelection = halteCondition.MaschinenSelection;
-			this.MaschineAdded = halteCondition.MaschineAdded;
+			var model = (MaschinenSelectionPageModel)data;
+			this.MaschinenSelection = model.MaschinenSelection;
+			this.MaschineAdded = model.MaschineAdded;
 
 			ShouldShowDestroyOpportunity = (this.MaschinenSelection.Maschine != null);
 		}
@@ -277,8 +276,7 @@ namespace ELSA.PageModels
 				endTime = beginn;
 			}
 
-			var formatted = Utils.DateUtils.TimeSpanToString (endTime);
-			this.MaschinenSelection.Ende = formatted;
+			this.MaschinenSelection.Ende = Utils.DateUtils.TimeSpanToString (endTime);
 
 			ShouldShowSaveOpportunity = MaschinenSelection.Maschine != null;			
 		}

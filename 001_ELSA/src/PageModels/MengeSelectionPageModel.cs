@@ -36,10 +36,10 @@ namespace ELSA.PageModels
 
 		public void Init(object data)
 		{
-			var mengeSelection = (MengeSelectionPageModel)data;
+			var model = (MengeSelectionPageModel)data;
 			// Keeps the default empty selection when the caller passes none.
-			this.Selection = mengeSelection.Selection ?? this.Selection;
-			this.SelectionFinished = mengeSelection.SelectionFinished;
+			this.Selection = model.Selection ?? this.Selection;
+			this.SelectionFinished = model.SelectionFinished;
 		}
 
 		public override void ReloadData ()
@@ -94,14 +94,13 @@ namespace ELSA.PageModels
 		private Command SelectEinheit {
 			get {
 				return new Command (() => {
-					IDictionary v = this.Selection.EinheitOptions;
-					IDictionary i = new Hashtable ();
-					i.Add (Constants.TitleKey, "Einheit wählen");
-					i.Add (Constants.ValuesKey, v);
-					i.Add (Constants.CallbackKey, new Command<string>((Callback) => {
-						this.Selection.Einheit = Callback;
+					IDictionary args = new Hashtable ();
+					args.Add (Constants.TitleKey, "Einheit wählen");
+					args.Add (Constants.ValuesKey, this.Selection.EinheitOptions);
+					args.Add (Constants.CallbackKey, new Command<string>((einheit) => {
+						this.Selection.Einheit = einheit;
 					}));
-					ShowOptionsInUserInterface.Execute (i);
+					ShowOptionsInUserInterface.Execute (args);
 				});
 			}
 		}

@@ -47,12 +47,11 @@ namespace ELSA.PageModels
 		/// </summary>
 		public void Init (object data)
 		{
-			var app = (App)Application.Current; 
-			this.IsReadWrite = app._isEnabled;
+			this.IsReadWrite = ((App)Application.Current)._isEnabled;
 
-			var halteCondition = (MitarbeiterSelectionPageModel)data;
-			this.MitarbeiterAdded = halteCondition.MitarbeiterAdded;
-			this.MitarbeiterSelection = halteCondition.MitarbeiterSelection;	
+			var model = (MitarbeiterSelectionPageModel)data;
+			this.MitarbeiterAdded = model.MitarbeiterAdded;
+			this.MitarbeiterSelection = model.MitarbeiterSelection;	
 			this.ShouldShowDestroyOpportunity = (this.MitarbeiterSelection.Mitarbeiter != null);
 		}			
 
@@ -194,8 +193,7 @@ namespace ELSA.PageModels
 				endTime = beginn;
 			}
 
-			var formatted = Utils.DateUtils.TimeSpanToString (endTime);
-			this.MitarbeiterSelection.Ende = formatted;
+			this.MitarbeiterSelection.Ende = Utils.DateUtils.TimeSpanToString (endTime);
 
 			ShouldShowSaveOpportunity = MitarbeiterSelection.Mitarbeiter != null;
 		}

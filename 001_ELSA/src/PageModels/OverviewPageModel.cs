@@ -30,8 +30,7 @@ namespace ELSA.PageModels
 
         public void BuchungListSelected()
         {
-            var buchungListPageModel = new BuchungListPageModel(null);
-            this.PushPageModel<BuchungListPageModel>(buchungListPageModel);
+            this.PushPageModel<BuchungListPageModel>(new BuchungListPageModel(null));
         }
 
         /// <summary>

@@ -46,9 +46,9 @@ namespace ELSA.PageModels
         public void Init (object data)
         {
             IsReadWrite = ((App)Application.Current)._isEnabled;
-            var data2 = (PSMSelectionPageModel)data;
-            PSMSelection = data2.PSMSelection;
-            SelectionFinished = data2.SelectionFinished;
+            var model = (PSMSelectionPageModel)data;
+            PSMSelection = model.PSMSelection;
+            SelectionFinished = model.SelectionFinished;
             // The discard option is offered only when an existing treatment with a product is
             // being edited.
             ShouldShowDestroyOpportunity = PSMSelection.PSM != null;
@@ -57,11 +57,9 @@ namespace ELSA.PageModels
                 // The pests arrive as one name string joined by ';' (see UpdateSchaedlingText), so
                 // they are split back and each name is looked up; a name with no matching row adds
                 // nothing.
-                var tempSchaedlingsListe = PSMSelection.Schaedling.Name.Split(';');
-                foreach (var schaedlingName in tempSchaedlingsListe)
+                foreach (var schaedlingName in PSMSelection.Schaedling.Name.Split(';'))
                 {
-                    var results1 = _databaseService.GetConnection ().Table<ResourceSchaderreger> ().Where (v => v.Name.Equals (schaedlingName));
-                    foreach (var eintrag in results1)
+                    foreach (var eintrag in _databaseService.GetConnection ().Table<ResourceSchaderreger> ().Where (v => v.Name.Equals (schaedlingName)))
                         _schaedlinge.Add (eintrag);
                 }
             }
@@ -73,8 +71,7 @@ namespace ELSA.PageModels
             if (PSMSelection.PSM != null) {
                 // _psm is filled anew on each reload, so the product is listed once.
                 _psm.Clear();
-                var results1 = _databaseService.GetConnection ().Table<ResourcePSM> ().Where (v => v.Name.Equals (PSMSelection.PSM.Name));
-                foreach (var eintrag in results1)
+                foreach (var eintrag in _databaseService.GetConnection ().Table<ResourcePSM> ().Where (v => v.Name.Equals (PSMSelection.PSM.Name)))
                     _psm.Add (eintrag);
                 ShouldShowSaveOpportunity = true;
             }

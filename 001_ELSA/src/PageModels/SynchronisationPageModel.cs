@@ -118,7 +118,7 @@ namespace ELSA.PageModels
             if(syncUpState == SyncService.SyncState.Successful || syncUpState == SyncService.SyncState.Unnecessary) {
                 // Starts as Successful, so when the upload reports Unnecessary the import wait is
                 // skipped and the download still runs.
-                var syncToSuiteIsSuccessful = SyncService.SyncState.Successful;
+                var importState = SyncService.SyncState.Successful;
 
     			if(syncUpState == SyncService.SyncState.AppOutdated) {
                 	this.ShowMessageOnUI.Execute(syncService.ErrorMessage);
@@ -127,11 +127,11 @@ namespace ELSA.PageModels
 
                 	await syncService.ResetSuite();
 
-					syncToSuiteIsSuccessful = await syncService.WaitForSuiteImport();
+					importState = await syncService.WaitForSuiteImport();
 	                this.HideLoadingState.Execute(null);
                 }
 
-    			if(syncToSuiteIsSuccessful == SyncService.SyncState.Successful) {
+    			if(importState == SyncService.SyncState.Successful) {
 	                this.ShowLoadingState.Execute("Importiere Daten");
 
 	            	var syncDownState = await syncService.SyncDown();

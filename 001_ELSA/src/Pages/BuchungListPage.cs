@@ -34,14 +34,12 @@ namespace ELSA.Pages
 			var navPageStackLayout = new StackLayout();
 			navPageStackLayout.Children.Add(_listView);
 
-			MessagingCenter.Subscribe<BuchungCell>(this, BuchungCell.DeleteMessageKey, (sender) =>
+			MessagingCenter.Subscribe<BuchungCell>(this, BuchungCell.DeleteMessageKey, (buchungCell) =>
 			{
-				var buchungCell = sender;
 				Device.BeginInvokeOnMainThread(() =>
 				{ 
 					BuchungListPageModel pm = (PageModel as BuchungListPageModel);
-					ActionBuchung item = (buchungCell.BindingContext as ActionBuchung);
-					pm.DeleteItem(item);
+					pm.DeleteItem(buchungCell.BindingContext as ActionBuchung);
 					pm.ReloadData();
 					RefreshPage();
 				});
@@ -53,9 +51,8 @@ namespace ELSA.Pages
 
         private void RefreshPage()
         {
-            var data = PageModel.Items;
             _listView.ItemsSource = null;
-            _listView.ItemsSource = data;
+            _listView.ItemsSource = PageModel.Items;
             _listView.IsGroupingEnabled = true;
             _listView.GroupDisplayBinding = new Binding("Key");
             _listView.GroupHeaderTemplate = new DataTemplate(typeof(ListHeaderCell));

@@ -15,10 +15,10 @@ namespace ELSA.Pages
 
 			NavigationPage.SetHasNavigationBar (this, true);
 
-			Label label_name = new Label { Text = "Taetigkeit" };
-			Entry name_text = new Entry ();
-			name_text.IsEnabled = false;
-			name_text.SetBinding(Entry.TextProperty, "Taetigkeit");
+			Label label_taetigkeit = new Label { Text = "Taetigkeit" };
+			Entry taetigkeit_text = new Entry ();
+			taetigkeit_text.IsEnabled = false;
+			taetigkeit_text.SetBinding(Entry.TextProperty, "Taetigkeit");
 
 			Label label_datum = new Label { Text = "Datum"};
 			Entry datum_text = new Entry ();
@@ -42,10 +42,10 @@ namespace ELSA.Pages
 			// value and suffix print as they are.
 			anteil_text.SetBinding (Entry.TextProperty, "Flaeche", BindingMode.OneWay, stringFormat: "{0:d} %");
 
-			Label label_vorname = new Label { Text = "Mitarbeiter"};
-			Entry vorname_text = new Entry ();
-			vorname_text.IsEnabled = false;
-			vorname_text.SetBinding (Entry.TextProperty, "Name");
+			Label label_mitarbeiter = new Label { Text = "Mitarbeiter"};
+			Entry mitarbeiter_text = new Entry ();
+			mitarbeiter_text.IsEnabled = false;
+			mitarbeiter_text.SetBinding (Entry.TextProperty, "Name");
 
 			Label label_status = new Label { Text = "Status"};
 			Entry status_text = new Entry ();
@@ -82,8 +82,8 @@ namespace ELSA.Pages
 				VerticalOptions = LayoutOptions.StartAndExpand,
 				Padding = new Thickness (20, 20, 20, 20)
 			};
-			layout.Children.Add (label_name);
-			layout.Children.Add (name_text);
+			layout.Children.Add (label_taetigkeit);
+			layout.Children.Add (taetigkeit_text);
 			layout.Children.Add (label_datum);
 			layout.Children.Add (datum_text);
 			layout.Children.Add (label_status);
@@ -94,8 +94,8 @@ namespace ELSA.Pages
 			layout.Children.Add (groesse_text);
 			layout.Children.Add (label_anteil);
 			layout.Children.Add (anteil_text);
-			layout.Children.Add (label_vorname);
-			layout.Children.Add (vorname_text);
+			layout.Children.Add (label_mitarbeiter);
+			layout.Children.Add (mitarbeiter_text);
 			layout.Children.Add (label_beginn);
 			layout.Children.Add (beginn_text);
 			layout.Children.Add (label_dauer);
@@ -117,8 +117,8 @@ namespace ELSA.Pages
 
 			// The cast throws if the BindingContext is not an ActionBuchung and dereferencing
 			// fails if it is null, so the page must be bound before it appears.
-			var binding = (ActionBuchung)this.BindingContext;
-			int id = binding.BuchungID;
+			var buchung = (ActionBuchung)this.BindingContext;
+			int id = buchung.BuchungID;
 		}
 
 	}

@@ -50,8 +50,7 @@ namespace ELSA.Pages
 
 			// Binding is set up here rather than in the constructor because PageModel is used only
 			// from this point on.
-			var source = this.PageModel.Items;
-			_listView.ItemsSource = source;
+			_listView.ItemsSource = this.PageModel.Items;
 			_listView.IsGroupingEnabled = true;
 			_listView.GroupDisplayBinding = new Binding("Key");
 			_listView.GroupShortNameBinding = new Binding("Key");

@@ -29,8 +29,7 @@ namespace ELSA.Pages
 			{
 				// Assumes PageModel is an ErnteMengeSelectionPageModel; any other type makes the
 				// cast yield null and Done throws.
-				var model = (PageModel as ErnteMengeSelectionPageModel);
-				model.Done ();
+				(PageModel as ErnteMengeSelectionPageModel).Done ();
 			})));
 		}
 

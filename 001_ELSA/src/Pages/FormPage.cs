@@ -170,11 +170,11 @@ namespace ELSA.Pages
 
 		protected async void PromptCopy(string name, string value)
 		{
-			var title = string.Format("{0} in Zwischenablage kopieren?", name);
+			var message = string.Format("{0} in Zwischenablage kopieren?", name);
 
-			var processState = await Acr.UserDialogs.UserDialogs.Instance.ConfirmAsync(title, name, "Ok", "Abbrechen");
+			var confirmed = await Acr.UserDialogs.UserDialogs.Instance.ConfirmAsync(message, name, "Ok", "Abbrechen");
 
-			if(processState)
+			if(confirmed)
 			{
 				DependencyService.Get<IPasteboardService>().CopyToPasteBoard(value);
 			}
@@ -342,10 +342,8 @@ namespace ELSA.Pages
 
 		async void OnTimeChanged(TimeSpan t)
 		{
-			TimeSpan ts = _timePicker.Time;
-
 			// update the selected entity
-			_selectedProperty.ValueUpdated.Execute(ts);
+			_selectedProperty.ValueUpdated.Execute(t);
 			await RefreshData();
 		}
 

@@ -60,36 +60,36 @@ namespace ELSA.Pages
 			App app = Xamarin.Forms.Application.Current as App;
 
 			//MARK: Add tiles
-			var beregnung = new MenuTile()
+			var nutzung = new MenuTile()
 			{
 				IconImage = "glnutzung"+ThemeManager.Instance.ThemeIcons,
 				Text = app.StringManager.Value ("Grünlandnutzung", app.Mode),
 				Column = 0,
 				Row = 0
 			};
-			var beregnungTile = new MenuTileWidgetView(beregnung);
-			beregnungTile.GestureRecognizers.Add (new TapGestureRecognizer { 
+			var nutzungTile = new MenuTileWidgetView(nutzung);
+			nutzungTile.GestureRecognizers.Add (new TapGestureRecognizer { 
 				Command = new Command( () => {
 					PageModel.AddGruenlandNutzungAction();
 				})
 			});
 
-			var duengen = new MenuTile()
+			var verbesserung = new MenuTile()
 			{
 				IconImage = "glverbesserung"+ThemeManager.Instance.ThemeIcons,
 				Text = app.StringManager.Value("GL Verbesserung",app.Mode),
 				Column = 1,
 				Row = 0
 			};
-			var duengenTile = new MenuTileWidgetView(duengen);
-			duengenTile.GestureRecognizers.Add (new TapGestureRecognizer { 
+			var verbesserungTile = new MenuTileWidgetView(verbesserung);
+			verbesserungTile.GestureRecognizers.Add (new TapGestureRecognizer { 
 				Command = new Command( () => {
 					PageModel.AddGruenlandVerbesserungAction();
 				})
 			});
 			_grid.Children.Clear ();
-			_grid.Children.Add (beregnungTile, beregnung.Column, beregnung.Row);
-			_grid.Children.Add (duengenTile, duengen.Column, duengen.Row);
+			_grid.Children.Add (nutzungTile, nutzung.Column, nutzung.Row);
+			_grid.Children.Add (verbesserungTile, verbesserung.Column, verbesserung.Row);
 		}
 
 		protected override void OnAppearing()

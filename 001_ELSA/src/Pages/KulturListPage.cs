@@ -52,8 +52,7 @@ namespace ELSA.Pages
         {
             base.OnAppearing();
 			
-            var items = PageModel.Items;
-            _listView.ItemsSource = items;
+            _listView.ItemsSource = PageModel.Items;
 
             // Grouping requires Items to be a collection of keyed groups; a flat list would not
             // match the header bindings.

@@ -62,15 +62,15 @@ namespace ELSA.Pages
 
 			ReloadData();
 
-			ToolbarItem save = null;
+			ToolbarItem settings = null;
 
-			save = new ToolbarItem
+			settings = new ToolbarItem
 			{
 				Icon = "settings" + ThemeManager.Instance.ThemeIcons,
 				Command = new Command(() => PageModel.OpenSettings())
 			};
 
-			ToolbarItems.Add(save);
+			ToolbarItems.Add(settings);
 
             var mainContent = new StackLayout();
             mainContent.VerticalOptions = LayoutOptions.FillAndExpand;
@@ -142,9 +142,9 @@ namespace ELSA.Pages
             // shift up by one cell.
             if (app.Mode != App.AppMode.Wein)
             {
-                var datenmgmt_tile = new MenuTile { IconImage = "gruenland" + ThemeManager.Instance.ThemeIcons, Text = "Grünland", Column = index % 2, Row = index / 2 };
-                var datenmgmt_vw = new MenuTileWidgetView(datenmgmt_tile);
-                datenmgmt_vw.GestureRecognizers.Add(new TapGestureRecognizer
+                var gruen_tile = new MenuTile { IconImage = "gruenland" + ThemeManager.Instance.ThemeIcons, Text = "Grünland", Column = index % 2, Row = index / 2 };
+                var gruen_vw = new MenuTileWidgetView(gruen_tile);
+                gruen_vw.GestureRecognizers.Add(new TapGestureRecognizer
                 {
                     Command = new Command(() =>
                     {
@@ -154,7 +154,7 @@ namespace ELSA.Pages
                 // Here index is advanced after the tile's position is taken, which gives the same
                 // cell as advancing it right after creation.
                 index++;
-                _grid.Children.Add(datenmgmt_vw, datenmgmt_tile.Column, datenmgmt_tile.Row);
+                _grid.Children.Add(gruen_vw, gruen_tile.Column, gruen_tile.Row);
             }
 
             var mas_tile = new MenuTile { IconImage = "maschinen" + ThemeManager.Instance.ThemeIcons, Text = app.StringManager.Value("Maschinen", app.Mode), Column = index % 2, Row = index / 2 };

@@ -59,8 +59,7 @@ namespace ELSA.Pages
 
 			await this.PageModel.Reload();
 
-			var mandanten = this.PageModel.Mandanten;
-			_listView.ItemsSource = mandanten;
+			_listView.ItemsSource = this.PageModel.Mandanten;
 		}
 	}
 }

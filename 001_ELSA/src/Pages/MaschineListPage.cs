@@ -48,8 +48,7 @@ namespace ELSA.Pages
 		{
 			base.OnAppearing ();
 
-			var source = this.PageModel.Items;
-			_listView.ItemsSource = source;
+			_listView.ItemsSource = this.PageModel.Items;
 			_listView.IsGroupingEnabled = true;
 			_listView.GroupDisplayBinding = new Binding("Key");
 			_listView.GroupShortNameBinding = new Binding("Key");

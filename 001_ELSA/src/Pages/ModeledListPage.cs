@@ -71,8 +71,7 @@ namespace ELSA.Pages
 			base.OnAppearing();
 			PageModel.ReloadData();
 
-            var source = PageModel.Items;
-            listView.ItemsSource = source;
+            listView.ItemsSource = PageModel.Items;
 			BackgroundColor = ThemeManager.Instance.ThemeBGColor;
 		}
    

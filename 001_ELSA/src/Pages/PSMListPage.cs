@@ -49,8 +49,7 @@ namespace ELSA.Pages
         {
             base.OnAppearing();
 
-            var source = PageModel.Items;
-            _listView.ItemsSource = source;
+            _listView.ItemsSource = PageModel.Items;
 
             this._listView.IsGroupingEnabled = true;
             this._listView.GroupDisplayBinding = new Binding("Key");

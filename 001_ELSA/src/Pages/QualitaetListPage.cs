@@ -52,8 +52,7 @@ namespace ELSA.Pages
         {
             base.OnAppearing();
 			
-            var items = PageModel.Items;
-            _listView.ItemsSource = items;
+            _listView.ItemsSource = PageModel.Items;
 
             // Centers the first selected grade when the page appears.
             var selected = (PageModel as QualitaetListPageModel).GetFirstSelected();

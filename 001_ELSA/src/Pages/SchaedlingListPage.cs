@@ -50,8 +50,7 @@ namespace ELSA.Pages
             base.OnAppearing();
 			
             // Items are rebound on every appearance so changes made on other pages show up here.
-            var items = PageModel.Items;
-            _listView.ItemsSource = items;
+            _listView.ItemsSource = PageModel.Items;
 
             // Grouping is switched on here, after ItemsSource is set, so Items must be a sequence
             // of groups with a Key property.

@@ -84,8 +84,7 @@ namespace ELSA.Pages
 		protected override void OnAppearing ()
 		{
 			base.OnAppearing ();
-			var source = this.PageModel.Items;
-			_listView.ItemsSource = source;
+			_listView.ItemsSource = this.PageModel.Items;
 			_listView.IsGroupingEnabled = true;
 			_listView.GroupDisplayBinding = new Binding("Key");
 			_listView.GroupHeaderTemplate = new DataTemplate(typeof(SchlagListHeaderCell));

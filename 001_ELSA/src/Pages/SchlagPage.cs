@@ -80,7 +80,7 @@ namespace ELSA.Pages
 		/// <summary>
 		/// Same speech action as the button handler, with the same cast and service requirements.
 		/// </summary>
-		void fn(object sender, EventArgs e)
+		void SpeakName(object sender, EventArgs e)
 		{
 			ResourceSchlag sl = (ResourceSchlag)this.BindingContext;
 

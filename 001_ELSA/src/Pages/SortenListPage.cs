@@ -53,8 +53,7 @@ namespace ELSA.Pages
         {
             base.OnAppearing();
 			
-            var items = PageModel.Items;
-            _listView.ItemsSource = items;
+            _listView.ItemsSource = PageModel.Items;
 
             // Centers the first already selected variety when the page appears.
             var selected = (PageModel as SortenListPageModel).GetFirstSelected();

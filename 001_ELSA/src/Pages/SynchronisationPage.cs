@@ -61,9 +61,9 @@ namespace ELSA.Pages
         /// </summary>
         public override void Init ()
         {
-            (PageModel as ELSA.PageModels.SynchronisationPageModel).ShowLoadingState = new Command<string>((String) =>
+            (PageModel as ELSA.PageModels.SynchronisationPageModel).ShowLoadingState = new Command<string>((message) =>
             {
-                this.ShowLoadingState(String);
+                this.ShowLoadingState(message);
             });
 
             (PageModel as ELSA.PageModels.SynchronisationPageModel).HideLoadingState = new Command(() =>
@@ -76,9 +76,9 @@ namespace ELSA.Pages
                 this.RefreshData();
             });
 
-            (PageModel as ELSA.PageModels.SynchronisationPageModel).ShowMessageOnUI = new Command<string>((String) =>
+            (PageModel as ELSA.PageModels.SynchronisationPageModel).ShowMessageOnUI = new Command<string>((message) =>
             {
-                this.ShowAlert(String);
+                this.ShowAlert(message);
             });
         }
 

@@ -52,8 +52,7 @@ namespace ELSA.Pages
             base.OnAppearing();
 
 
-            var items = PageModel.Items;
-            _listView.ItemsSource = items;
+            _listView.ItemsSource = PageModel.Items;
 
             // Grouping is configured after ItemsSource is set, so Items must yield groups that
             // expose Key.

@@ -38,9 +38,9 @@ namespace ELSA.PageModels.Selection
 		{
 			// Init expects another TiereSelectionPageModel as data; any other type makes this cast
 			// throw.
-			var Page = (TiereSelectionPageModel)data;
-			Selection = Page.Selection;
-			SelectionFinished = Page.SelectionFinished;
+			var model = (TiereSelectionPageModel)data;
+			Selection = model.Selection;
+			SelectionFinished = model.SelectionFinished;
 			// Discarding is only offered when an animal type was already chosen.
 			ShouldShowDestroyOpportunity = Selection.Tierart != null;
 
