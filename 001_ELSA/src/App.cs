@@ -35,8 +35,7 @@ namespace ELSA
 			StringManager = new StringManager();
 			ColorManager = new ColorManager();
 			ThemeManager = new ThemeManager();
-			Page mainpage = App.GetMainPage();
-			MainPage = mainpage;
+			MainPage = App.GetMainPage();
 		}
 
 		private string _colorMode;

@@ -71,7 +71,7 @@ namespace ELSA
             // This overrides the initializer, so the name uses 16 on a phone and 24 on a tablet.
             rightLabel.FontSize = leftLabelFontSize;
 
-            var leftLabel2 = new Xamarin.Forms.Label()
+            var kuerzelCaptionLabel = new Xamarin.Forms.Label()
             {
                 HorizontalOptions = LayoutOptions.Start,
                 FontSize = rightLabelFontSize,
@@ -79,17 +79,17 @@ namespace ELSA
                 Text = "Kürzel:"
             };
             // This matches the caption size to the name size rather than the smaller helper size.
-            leftLabel2.FontSize = leftLabelFontSize;
+            kuerzelCaptionLabel.FontSize = leftLabelFontSize;
 
-            var rightLabel2 = new Xamarin.Forms.Label()
+            var kuerzelLabel = new Xamarin.Forms.Label()
             {
                 HorizontalOptions = LayoutOptions.End,
                 FontSize = rightLabelFontSize,
                 YAlign = TextAlignment.Center
 
             };
-            rightLabel2.SetBinding(Xamarin.Forms.Label.TextProperty, "Kuerzel");
-            rightLabel2.FontSize = leftLabelFontSize;
+            kuerzelLabel.SetBinding(Xamarin.Forms.Label.TextProperty, "Kuerzel");
+            kuerzelLabel.FontSize = leftLabelFontSize;
 
             _checkImage = new Xamarin.Forms.Image()
             {
@@ -133,7 +133,7 @@ namespace ELSA
                         Padding = leftImagePadText,
                         Orientation=StackOrientation.Vertical,
                         VerticalOptions=LayoutOptions.FillAndExpand,
-                        Children={leftLabel2,rightLabel2}
+                        Children={kuerzelCaptionLabel,kuerzelLabel}
                     }
                 }
             };

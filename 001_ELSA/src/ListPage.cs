@@ -32,8 +32,7 @@ namespace ELSA
 			// Reloads the items on each appearance, so returning from a detail page shows current
 			// data.
 			var database = ((App)Application.Current).Database;
-			var items = database.GetItems<ItemType>();
-			listView.ItemsSource = items;
+			listView.ItemsSource = database.GetItems<ItemType>();
         }
     }
 }

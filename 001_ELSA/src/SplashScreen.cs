@@ -19,7 +19,7 @@ namespace ELSA
         protected override void OnCreate(Bundle bundle)
         {
             // Insights is set up before anything else runs, so startup errors can be reported.
-            Insights.Initialize("YOUR_INSIGHTS_API_KEY", this);
+            Insights.Initialize(XamarinInsights.ApiKey, this);
             base.OnCreate(bundle);
 
             var intent = new Intent(this, typeof(MainActivity));

@@ -25,9 +25,8 @@ namespace ELSA
             }
             else
             {
-                var p = new Dictionary<string, string>();
                 // Flush drops anything still queued, so the newest text replaces it.
-                speaker.Speak(toSpeak, QueueMode.Flush, p);
+                speaker.Speak(toSpeak, QueueMode.Flush, new Dictionary<string, string>());
             }
         }
 
@@ -35,8 +34,7 @@ namespace ELSA
         {
             if (status.Equals(OperationResult.Success))
             {
-                var p = new Dictionary<string, string>();
-                speaker.Speak(toSpeak, QueueMode.Flush, p);
+                speaker.Speak(toSpeak, QueueMode.Flush, new Dictionary<string, string>());
             }
         }
     }

@@ -49,8 +49,8 @@ namespace ELSA
 				widthMachineTotal = AndroidDeviceHelper.ThreehundretWidthPhone;
 
 				imageSize = AndroidDeviceHelper.TenIconSizePhone;
-				checkImagePadding = AndroidDeviceHelper.ThirtyFourLeftPhonePadding;
-				machinePadding = AndroidDeviceHelper.TwentyLeftPhonePadding;
+				machinePadding = AndroidDeviceHelper.ThirtyFourLeftPhonePadding;
+				checkImagePadding = AndroidDeviceHelper.TwentyLeftPhonePadding;
 				stackPadding = AndroidDeviceHelper.TwentyRightPhonePadding;
 
 				_verfahrenCellHeight = AndroidDeviceHelper.ThirtyRowHeightPhone;
@@ -66,8 +66,8 @@ namespace ELSA
 				widthMachineTotal = AndroidDeviceHelper.ThreehundretWidthTablet;
 
 				imageSize = AndroidDeviceHelper.TenIconSizeTablet;
-				checkImagePadding = AndroidDeviceHelper.ThirtyFourLeftTabletPadding;
-				machinePadding = AndroidDeviceHelper.TwentyLeftTabletPadding;
+				machinePadding = AndroidDeviceHelper.ThirtyFourLeftTabletPadding;
+				checkImagePadding = AndroidDeviceHelper.TwentyLeftTabletPadding;
 				stackPadding = AndroidDeviceHelper.TwentyRightTabletPadding;
 
 				_verfahrenCellHeight = AndroidDeviceHelper.ThirtyRowHeightTablet;
@@ -101,15 +101,15 @@ namespace ELSA
 			_machineLabel.SetBinding (Label.TextProperty, new Binding ("Maschinen"));
             
 			_checkImage = new Image { Aspect = Aspect.AspectFit };
-			_checkImage.WidthRequest = (double)imageSize;
-			_checkImage.HeightRequest = (double)imageSize;
+			_checkImage.WidthRequest = imageSize;
+			_checkImage.HeightRequest = imageSize;
 			// The checked icon's file name carries the current theme's icon suffix. The unchecked
 			// icon uses one file for all themes.
 			_checkImage.Source = ImageSource.FromFile("moon" + ThemeManager.Instance.ThemeIcons);
 
 			_uncheckedImage = new Image { Aspect = Aspect.AspectFit };
-			_uncheckedImage.WidthRequest = (double)imageSize;
-			_uncheckedImage.HeightRequest = (double)imageSize;
+			_uncheckedImage.WidthRequest = imageSize;
+			_uncheckedImage.HeightRequest = imageSize;
 			_uncheckedImage.Source = ImageSource.FromFile("uncheck");
 
 			// Built here but added to the layout only in OnBindingContextChanged, when the record
@@ -119,14 +119,14 @@ namespace ELSA
 				Orientation = StackOrientation.Horizontal,
 				HorizontalOptions = LayoutOptions.StartAndExpand,
 				VerticalOptions = LayoutOptions.FillAndExpand,
-				Padding = checkImagePadding,
+				Padding = machinePadding,
 				Children = 
 				{
 					_machineLabel
 				}
 			};
 			
-			var checkStack = new StackLayout 
+			var nameStack = new StackLayout 
 			{
 				Orientation = StackOrientation.Vertical,
 				Children =
@@ -148,12 +148,12 @@ namespace ELSA
 			{
 				Orientation = StackOrientation.Horizontal,
 				VerticalOptions = LayoutOptions.FillAndExpand,
-				Padding = machinePadding,
+				Padding = checkImagePadding,
 				Children =
 				{
 					_checkImage,
 					_uncheckedImage,
-					checkStack
+					nameStack
 				}
 			};
 

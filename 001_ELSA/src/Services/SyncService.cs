@@ -67,8 +67,7 @@ namespace ELSA.Services
 		public async Task<SyncState> SyncUp ()
 		{
             SyncState syncState = SyncState.Failed;
-            IDeviceService deviceMgr = DependencyService.Get<IDeviceService>();
-            _deviceIdentifier = deviceMgr.GetIdentifier();
+            _deviceIdentifier = DependencyService.Get<IDeviceService>().GetIdentifier();
 
             try {
                 bool serverResult = await RequestVersionFromServer(new Command<string>((string version) => {
@@ -90,8 +89,7 @@ namespace ELSA.Services
                     else
                     {
                         // neue tasks erstellen und mit upload starten
-                        MandantService mandantService = new MandantService ();
-                        List<Task<WebResponse>> uploadTasks = createUploadTasks(await mandantService.GetMandants());
+                        List<Task<WebResponse>> uploadTasks = createUploadTasks(await new MandantService ().GetMandants());
                         if (uploadTasks.Count > 0)
                         {
                             while (uploadTasks.Count > 0)
@@ -163,8 +161,7 @@ namespace ELSA.Services
 		public async Task<SyncState> SyncDown ()
 		{
             SyncState syncState = SyncState.Failed;
-			IDeviceService deviceMgr = DependencyService.Get<IDeviceService>();
-			_deviceIdentifier = deviceMgr.GetIdentifier();
+			_deviceIdentifier = DependencyService.Get<IDeviceService>().GetIdentifier();
 
             syncState = SyncState.Successful;
 			if( await UpdateDownloadList() ) 
@@ -204,8 +201,8 @@ namespace ELSA.Services
 			string url = string.Format ("http://{0}:{1}/reset.aspx", _hostIp, _port);
 			Dictionary<string,object> fields = new Dictionary<string, object>();
 			fields.Add ("gid", _deviceIdentifier);
-			string fileName = "ELSA";
-			return FormUpload.MultipartFormDataPost(url, fileName, fields);
+			string userAgent = "ELSA";
+			return FormUpload.MultipartFormDataPost(url, userAgent, fields);
 		}
 
 
@@ -348,8 +345,7 @@ namespace ELSA.Services
 			}
 			Console.Out.WriteLine ("Upload completed: " + mandant.Name);
 			// set all changes to transmitted
-			ELSADatabaseService service = new ELSADatabaseService ( mandant );
-			service.SetChangesToTransmitted ();
+			new ELSADatabaseService ( mandant ).SetChangesToTransmitted ();
 		}
 
 		StreamContent CreateFileContent(Stream stream, string fileName, string contentType)
@@ -408,8 +404,7 @@ namespace ELSA.Services
 		List<Task<WebResponse>> createUploadTasks(List<Mandant> mandanten) {
 			List<Task<WebResponse>> uploadTasks = new List<Task<WebResponse>> (mandanten.Count);
 			foreach (Mandant mandant in mandanten) {
-				ELSADatabaseService service = new ELSADatabaseService ( mandant );
-				if (service.HasChanges()) {
+				if (new ELSADatabaseService ( mandant ).HasChanges()) {
 					Task<WebResponse> uploadTask = UploadDatabaseTask (mandant);
 					if (uploadTask != null) {
 						uploadTasks.Add (uploadTask);

@@ -99,9 +99,7 @@ namespace ELSA.Views
             // set when the binding context changes.
             menuItem.Clicked += async (sender, e) =>
             {
-                var menuItem1 = ((MenuItem)sender);
-                BuchungCell cell = this;
-                MessagingCenter.Send<BuchungCell>(cell, DeleteMessageKey);
+                MessagingCenter.Send<BuchungCell>(this, DeleteMessageKey);
             };
             this.ContextActions.Add(menuItem);
             this._cellIcon = new Image

@@ -75,12 +75,12 @@ namespace ELSA.Views {
 
         protected override void UpdateView() {
             // A null context or another type than ResourceMaschine leaves both images as they are.
-            var product = BindingContext as ResourceMaschine;
-            if (product == null)
+            var maschine = BindingContext as ResourceMaschine;
+            if (maschine == null)
                 return;
 
-            _checkImage.IsVisible = product.Selected;
-            _uncheckedImage.IsVisible = !product.Selected;
+            _checkImage.IsVisible = maschine.Selected;
+            _uncheckedImage.IsVisible = !maschine.Selected;
         }
 
         protected void HandlePropertyChanged(object sender, PropertyChangedEventArgs e) {

@@ -1,7 +1,6 @@
 using ELSA.Entities;
 using ELSA.Entities.Helper;
 using Xamarin.Forms;
-using LayoutOptions = Xamarin.Forms.LayoutOptions;
 
 namespace ELSA.Views
 {

@@ -74,12 +74,12 @@ namespace ELSA.Views {
 
         protected override void UpdateView() {
             // A context that is null or no ResourceSchaderreger leaves both images as they are.
-            var product = BindingContext as ResourceSchaderreger;
-            if (product == null)
+            var schaderreger = BindingContext as ResourceSchaderreger;
+            if (schaderreger == null)
                 return;
 
-            _checkImage.IsVisible = product.Selected;
-            _uncheckedImage.IsVisible = !product.Selected;
+            _checkImage.IsVisible = schaderreger.Selected;
+            _uncheckedImage.IsVisible = !schaderreger.Selected;
         }
 
         protected void HandlePropertyChanged(object sender, PropertyChangedEventArgs e) {

@@ -114,9 +114,9 @@ namespace ELSA.Views
 
             _checkImage.Source = ImageSource.FromFile("moon.png");
 
-            // This stack is horizontal despite its name: the field column is on the left and the
-            // check mark on the right. The padding gives 10 on the left and 4 at the bottom.
-            var verticalStack = new StackLayout
+            // The field column is on the left and the check mark on the right. The padding gives 10
+            // on the left and 4 at the bottom.
+            var horizontalStack = new StackLayout
             {
                 Padding = new Thickness(10, 0, 0, 4),
                 Spacing = 4,
@@ -152,7 +152,7 @@ namespace ELSA.Views
                 }
             };
 
-            View = verticalStack;
+            View = horizontalStack;
 
             // Fixed row height, independent of the idiom.
             Height = 120;

@@ -20,56 +20,55 @@ namespace ELSA.Views
         {
 
 
-            // Application.Current must be an App. Otherwise application is null and reading Mode
+            // Application.Current must be an App. Otherwise the cast gives null and reading Mode
             // throws.
-            var application = Xamarin.Forms.Application.Current as App;
-            var mode = application.Mode;
-            double ScpWidth = 0;
-            double CulWidth = 0;
+            var mode = (Xamarin.Forms.Application.Current as App).Mode;
+            double gridWidth = 0;
+            double cultureWidth = 0;
             double CheckBoxSize = 0;
             double LabelWidth = 0;
             int RowHeight = 0;
             double fontlabel = 0;
-            Thickness ske = 0;
-            Thickness sks = 0;
-            Thickness sls = 0;
-            Thickness sss = 0;
+            Thickness leftPaddingIcons = 0;
+            Thickness leftPadding = 0;
+            Thickness leftPaddingLabels = 0;
+            Thickness bottomPadding = 0;
 
             // If the idiom is neither Phone nor Tablet, every size and padding stays zero, so the
             // cell height ends up 0.
             if (Device.Idiom == TargetIdiom.Phone)
             {
-                ScpWidth = AndroidDeviceHelper.FivehundretWidthPhone;
+                gridWidth = AndroidDeviceHelper.FivehundretWidthPhone;
                 // iOS phones get a narrower crop column than other phones.
                 if (Device.OS == TargetPlatform.iOS)
                 {
-                    CulWidth = AndroidDeviceHelper.TwoHundretTwentyWidthPhone;
+                    cultureWidth = AndroidDeviceHelper.TwoHundretTwentyWidthPhone;
                 }
                 else
                 {
-                    CulWidth = AndroidDeviceHelper.TwoHundretFourtyWidthPhone;
+                    cultureWidth = AndroidDeviceHelper.TwoHundretFourtyWidthPhone;
                 }
                 CheckBoxSize = AndroidDeviceHelper.TenIconSizePhone;
                 LabelWidth = AndroidDeviceHelper.HundretWidthPhone;
                 RowHeight = AndroidDeviceHelper.ThirtyRowHeightPhone;
                 fontlabel = AndroidDeviceHelper.PhoneFontLabelSmall;
-                ske = AndroidDeviceHelper.FifteenLeftPhonePadding;
-                sks = AndroidDeviceHelper.FiveLeftPhonePadding;
-                sls = AndroidDeviceHelper.ThirtysixLeftPhonePadding;
-                sss = AndroidDeviceHelper.FourBottomPhonePadding;
+                leftPaddingIcons = AndroidDeviceHelper.FifteenLeftPhonePadding;
+                leftPadding = AndroidDeviceHelper.FiveLeftPhonePadding;
+                leftPaddingLabels = AndroidDeviceHelper.ThirtysixLeftPhonePadding;
+                bottomPadding = AndroidDeviceHelper.FourBottomPhonePadding;
             }
             if (Device.Idiom == TargetIdiom.Tablet)
             {
-                ScpWidth = AndroidDeviceHelper.FivehundretWidthTablet;
-                CulWidth = AndroidDeviceHelper.TwoHundretFourtyWidthTablet;
+                gridWidth = AndroidDeviceHelper.FivehundretWidthTablet;
+                cultureWidth = AndroidDeviceHelper.TwoHundretFourtyWidthTablet;
                 CheckBoxSize = AndroidDeviceHelper.TenIconSizeTablet;
                 LabelWidth = AndroidDeviceHelper.HundretWidthTablet;
                 RowHeight = AndroidDeviceHelper.ThirtyRowHeightTablet;
                 fontlabel = AndroidDeviceHelper.TabletFontLabelMedium;
-                ske = AndroidDeviceHelper.FifteenLeftTabletPadding;
-                sks = AndroidDeviceHelper.FiveLeftTabletPadding;
-                sls = AndroidDeviceHelper.ThirtysixLeftTabletPadding;
-                sss = AndroidDeviceHelper.FourBottomTabletPadding;
+                leftPaddingIcons = AndroidDeviceHelper.FifteenLeftTabletPadding;
+                leftPadding = AndroidDeviceHelper.FiveLeftTabletPadding;
+                leftPaddingLabels = AndroidDeviceHelper.ThirtysixLeftTabletPadding;
+                bottomPadding = AndroidDeviceHelper.FourBottomTabletPadding;
             }
 
 
@@ -103,7 +102,7 @@ namespace ELSA.Views
             var labelKulturKey = new Label { HorizontalOptions = LayoutOptions.End, YAlign = TextAlignment.Center, FontSize = fontlabel, Text = "Kultur:" };
             // The crop value has a fixed width and truncates at the tail, so long crop names end
             // in an ellipsis.
-            var labelKulturValue = new Label { HorizontalOptions = LayoutOptions.End, YAlign = TextAlignment.Center, FontSize = fontlabel, WidthRequest = CulWidth, LineBreakMode = LineBreakMode.TailTruncation };
+            var labelKulturValue = new Label { HorizontalOptions = LayoutOptions.End, YAlign = TextAlignment.Center, FontSize = fontlabel, WidthRequest = cultureWidth, LineBreakMode = LineBreakMode.TailTruncation };
             labelKulturValue.SetBinding(Label.TextProperty, "Kultur");
             var labelsortekey = new Label { HorizontalOptions = LayoutOptions.End, YAlign = TextAlignment.Center, FontSize = fontlabel, Text = "Sorte:" };
             var labelsortevalue = new Label { HorizontalOptions = LayoutOptions.End, YAlign = TextAlignment.Center, FontSize = fontlabel };
@@ -133,74 +132,70 @@ namespace ELSA.Views
 
 
 
-            var checkBoxLayout = new StackLayout { VerticalOptions = LayoutOptions.FillAndExpand, Orientation = StackOrientation.Horizontal, Padding = ske };
+            var checkBoxLayout = new StackLayout { VerticalOptions = LayoutOptions.FillAndExpand, Orientation = StackOrientation.Horizontal, Padding = leftPaddingIcons };
             checkBoxLayout.Children.Add(_checkImage);
             checkBoxLayout.Children.Add(_uncheckedImage);
 
 
-            var hearderScplayout = new StackLayout { VerticalOptions = LayoutOptions.FillAndExpand, Orientation = StackOrientation.Horizontal, Padding = sks, WidthRequest = ScpWidth, BackgroundColor = ThemeManager.Instance.ThemeGroupHeaderColors };
-            hearderScplayout.Children.Add(labelkey);
-            hearderScplayout.Children.Add(labelvalue);
+            var headerLayout = new StackLayout { VerticalOptions = LayoutOptions.FillAndExpand, Orientation = StackOrientation.Horizontal, Padding = leftPadding, WidthRequest = gridWidth, BackgroundColor = ThemeManager.Instance.ThemeGroupHeaderColors };
+            headerLayout.Children.Add(labelkey);
+            headerLayout.Children.Add(labelvalue);
 
 
             var leftStackLayout = new StackLayout { Orientation = StackOrientation.Vertical };
             // The header row puts the tick box beside the name block, both on the group header
             // colour.
-            leftStackLayout.Children.Add(new StackLayout { Orientation = StackOrientation.Horizontal, VerticalOptions = LayoutOptions.FillAndExpand, BackgroundColor = ThemeManager.Instance.ThemeGroupHeaderColors, Children = { checkBoxLayout, hearderScplayout } });
+            leftStackLayout.Children.Add(new StackLayout { Orientation = StackOrientation.Horizontal, VerticalOptions = LayoutOptions.FillAndExpand, BackgroundColor = ThemeManager.Instance.ThemeGroupHeaderColors, Children = { checkBoxLayout, headerLayout } });
 
             //schlag nr
-            leftStackLayout.Children.Add(new StackLayout { Orientation = StackOrientation.Horizontal, VerticalOptions = LayoutOptions.FillAndExpand, Padding = sls, Children = {
+            leftStackLayout.Children.Add(new StackLayout { Orientation = StackOrientation.Horizontal, VerticalOptions = LayoutOptions.FillAndExpand, Padding = leftPaddingLabels, Children = {
                                      labelSchlagNrkey, _schlagNrLabel} });
 
             // Each divider is as wide as the name header, so the lines line up with it.
-            leftStackLayout.Children.Add(new StackLayout { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.FillAndExpand, Children = { new BoxView() { HeightRequest = 1, WidthRequest = ScpWidth, Color = ThemeManager.Instance.DividerColor } } });
+            leftStackLayout.Children.Add(new StackLayout { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.FillAndExpand, Children = { new BoxView() { HeightRequest = 1, WidthRequest = gridWidth, Color = ThemeManager.Instance.DividerColor } } });
 
 
             //groesse
-            leftStackLayout.Children.Add(new StackLayout { Orientation = StackOrientation.Horizontal, VerticalOptions = LayoutOptions.FillAndExpand, Padding = sls, Children = {
+            leftStackLayout.Children.Add(new StackLayout { Orientation = StackOrientation.Horizontal, VerticalOptions = LayoutOptions.FillAndExpand, Padding = leftPaddingLabels, Children = {
                                       labelGroesseKey, labelGroesseValue} });
 
-            leftStackLayout.Children.Add(new StackLayout { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.FillAndExpand, Children = { new BoxView() { HeightRequest = 1, WidthRequest = ScpWidth, Color = ThemeManager.Instance.DividerColor } } });
+            leftStackLayout.Children.Add(new StackLayout { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.FillAndExpand, Children = { new BoxView() { HeightRequest = 1, WidthRequest = gridWidth, Color = ThemeManager.Instance.DividerColor } } });
 
 
             //kultur
-            leftStackLayout.Children.Add(new StackLayout { Orientation = StackOrientation.Horizontal, VerticalOptions = LayoutOptions.FillAndExpand, Padding = sls, Children = {
+            leftStackLayout.Children.Add(new StackLayout { Orientation = StackOrientation.Horizontal, VerticalOptions = LayoutOptions.FillAndExpand, Padding = leftPaddingLabels, Children = {
                                      labelKulturKey, labelKulturValue} ,WidthRequest = LabelWidth});
 
-            leftStackLayout.Children.Add(new StackLayout { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.FillAndExpand, Children = { new BoxView() { HeightRequest = 1, WidthRequest = ScpWidth, Color = ThemeManager.Instance.DividerColor } } });
+            leftStackLayout.Children.Add(new StackLayout { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.FillAndExpand, Children = { new BoxView() { HeightRequest = 1, WidthRequest = gridWidth, Color = ThemeManager.Instance.DividerColor } } });
 
 
 
             //sorte
-            leftStackLayout.Children.Add(new StackLayout { Orientation = StackOrientation.Horizontal, VerticalOptions = LayoutOptions.FillAndExpand, Padding = sls, Children = {
+            leftStackLayout.Children.Add(new StackLayout { Orientation = StackOrientation.Horizontal, VerticalOptions = LayoutOptions.FillAndExpand, Padding = leftPaddingLabels, Children = {
                                       labelsortekey, labelsortevalue} });
 
             //status
 
-            var columnCount = 5;
-            // Only organic mode adds the divider and status row, and columnCount grows to 6 so the
+            var rowCount = 5;
+            // Only organic mode adds the divider and status row, and rowCount grows to 6 so the
             // fixed cell height makes room for it.
             if (mode == App.AppMode.Oeko)
             {
-                leftStackLayout.Children.Add(new StackLayout { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.FillAndExpand, Children = { new BoxView() { HeightRequest = 1, WidthRequest = ScpWidth, Color = ThemeManager.Instance.DividerColor } } });
-                leftStackLayout.Children.Add(new StackLayout { Orientation = StackOrientation.Horizontal, VerticalOptions = LayoutOptions.FillAndExpand, Padding = sls, Children = {
+                leftStackLayout.Children.Add(new StackLayout { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.FillAndExpand, Children = { new BoxView() { HeightRequest = 1, WidthRequest = gridWidth, Color = ThemeManager.Instance.DividerColor } } });
+                leftStackLayout.Children.Add(new StackLayout { Orientation = StackOrientation.Horizontal, VerticalOptions = LayoutOptions.FillAndExpand, Padding = leftPaddingLabels, Children = {
                                      labelstatuskey, _statusLabel} });
-                columnCount++;
+                rowCount++;
             }
 
-            var main = new StackLayout() { Padding = sss, VerticalOptions = LayoutOptions.FillAndExpand, Orientation = StackOrientation.Horizontal };
+            var main = new StackLayout() { Padding = bottomPadding, VerticalOptions = LayoutOptions.FillAndExpand, Orientation = StackOrientation.Horizontal };
 
             main.Children.Add(leftStackLayout);
 
             View = main;
 
-            var Height = RowHeight;
-
             // The cell height is fixed at one RowHeight per row. With a RowHeight of 30, five rows
             // give 150, or 180 in organic mode.
-            Height = Height * columnCount;
-
-            this.Height = Height;
+            Height = RowHeight * rowCount;
 
 
         }

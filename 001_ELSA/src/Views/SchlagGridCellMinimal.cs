@@ -233,10 +233,9 @@ namespace ELSA.Views
 
             // ViewCell total height
             int totalRows = 3;
-            int height = cellHeight;
             // Three rows (header, Schlag-Nr., Kultur) at the row height each; a row height of 30
             // gives a cell of 90.
-            Height = height * totalRows;
+            Height = cellHeight * totalRows;
         }
 
         protected override void UpdateView()

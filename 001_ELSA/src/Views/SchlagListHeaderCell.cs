@@ -23,8 +23,8 @@ namespace ELSA.Views
         {
             double fontsize = 0;
             double imagesize = 0;
-            Thickness TopTitlePadding = 0;
-            Thickness RightIconPadding = 0;
+            Thickness titlePadding = 0;
+            Thickness rowPadding = 0;
             double RowHeight = 0;
             // Only Phone and Tablet are handled; any other idiom keeps every size at zero, giving
             // a zero-height row and zero font size.
@@ -32,16 +32,16 @@ namespace ELSA.Views
             {
                 fontsize = AndroidDeviceHelper.PhoneFontLabelMedium;
                 imagesize = AndroidDeviceHelper.TwentyIconSizePhone;
-                TopTitlePadding = new Thickness(0, 0, 0, 0);
-                RightIconPadding = AndroidDeviceHelper.TenLeftPhonePadding;
+                titlePadding = new Thickness(0, 0, 0, 0);
+                rowPadding = AndroidDeviceHelper.TenLeftPhonePadding;
                 RowHeight = AndroidDeviceHelper.ThirtyRowHeightPhone;
             }
             if (Device.Idiom == TargetIdiom.Tablet)
             {
                 fontsize = AndroidDeviceHelper.TabletFontLabelMedium;
                 imagesize = AndroidDeviceHelper.TwentyIconSizeTablet;
-                TopTitlePadding = new Thickness(8, 0, 0, 0);
-                RightIconPadding = AndroidDeviceHelper.TenLeftTabletPadding;
+                titlePadding = new Thickness(8, 0, 0, 0);
+                rowPadding = AndroidDeviceHelper.TenLeftTabletPadding;
                 RowHeight = 42;
 
             }
@@ -60,7 +60,7 @@ namespace ELSA.Views
 
             StackLayout titlestack = new StackLayout
             {
-                Padding = TopTitlePadding,
+                Padding = titlePadding,
                 Orientation = StackOrientation.Horizontal,
                 Children = {
                     _title
@@ -88,7 +88,7 @@ namespace ELSA.Views
             {
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 BackgroundColor = ThemeManager.Instance.ThemeSchlagGroupHeaderBGColors,
-                Padding = RightIconPadding,
+                Padding = rowPadding,
                 Orientation = StackOrientation.Horizontal,
                 Children = {
                     imagestack,

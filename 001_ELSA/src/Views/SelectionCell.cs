@@ -27,7 +27,7 @@ namespace ELSA.Views
 			// here.
 			try
 			{
-				((INotifyPropertyChanged)BindingContext).PropertyChanged += HandlePropertyChanged;
+				_item.PropertyChanged += HandlePropertyChanged;
 			}
 			catch
 			{

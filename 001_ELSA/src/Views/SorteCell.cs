@@ -94,12 +94,12 @@ namespace ELSA.Views {
         {
             // A null context or any other type than ResourceSorte leaves the row as it is; this
             // runs on every change of context.
-            var product = BindingContext as ResourceSorte;
-            if (product == null)
+            var sorte = BindingContext as ResourceSorte;
+            if (sorte == null)
                 return;
             {
-                _checkImage.IsVisible = product.Selected;
-                _uncheckedImage.IsVisible = !product.Selected;
+                _checkImage.IsVisible = sorte.Selected;
+                _uncheckedImage.IsVisible = !sorte.Selected;
             }
         }
         protected void HandlePropertyChanged(object sender, PropertyChangedEventArgs e)

@@ -22,8 +22,7 @@ namespace ELSA.Views.Templates
 
 			// Name and title sit side by side, 5 units to the right of the image.
 			var stackLayoutName = new StackLayout { Padding = new Thickness (5, 0, 0, 0), VerticalOptions = LayoutOptions.StartAndExpand, Orientation = StackOrientation.Horizontal, Children = { labelName, labelTitle } };
-			var stackLayoutA = new StackLayout { Orientation = StackOrientation.Horizontal, Children = { image, stackLayoutName } };
-			View = stackLayoutA;
+			View = new StackLayout { Orientation = StackOrientation.Horizontal, Children = { image, stackLayoutName } };
             
 		}
 	}

@@ -15,20 +15,20 @@ namespace ELSA.Views.Templates.CustomMenu
 
 			var fontSize = 0.0;
 			var widthFactor = 0.0;
-			var labelHeightFactor = 0.0;
+			var labelOffset = 0.0;
 			// Phone and tablet each set all three values. Any other idiom leaves font size, width
 			// factor and label offset at zero, which gives an unsized font and a zero-size icon.
 			if (Device.Idiom == TargetIdiom.Tablet)
 			{
 				fontSize = Device.GetNamedSize(NamedSize.Large, typeof(Xamarin.Forms.Label));
 				widthFactor = 0.2;
-				labelHeightFactor = 50;
+				labelOffset = 50;
 			}
 			if (Device.Idiom == TargetIdiom.Phone)
 			{
 				fontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label));
 				widthFactor = 0.3;
-				labelHeightFactor = 20;
+				labelOffset = 20;
 			}
 
 			var backgroundImage = new Image()
@@ -109,13 +109,13 @@ namespace ELSA.Views.Templates.CustomMenu
 				HeightRequest = 10
 			};
 
-			// The label top sits labelHeightFactor above the bottom edge (50 on tablet, 20 on
+			// The label top sits labelOffset above the bottom edge (50 on tablet, 20 on
 			// phone). Its height equals the parent height, so it runs past the tile bottom.
 			layout.Children.Add(label,
 				Constraint.Constant(0),
 				Constraint.RelativeToParent((parent) =>
 				{
-					return parent.Height - labelHeightFactor;
+					return parent.Height - labelOffset;
 				}),
 				Constraint.RelativeToParent((parent) =>
 				{
