@@ -437,9 +437,6 @@ namespace ELSA.Services
 					// Writes a block of bytes to this stream using data from
 					// a byte array.
 					_FileStream.Write(_ByteArray, 0, _ByteArray.Length);
-
-					// close file stream
-					_FileStream.Close();
 				}
 
 				return true;
