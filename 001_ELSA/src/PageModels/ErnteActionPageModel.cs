@@ -229,20 +229,25 @@ namespace ELSA.PageModels
             Buchung.Flaeche = flaeche + "";
         }
 
+        void SchlaegeSelected( List<IEntity> schlaege)
+        {
+            _schlaege = schlaege;
+            UpdateKultur();
+			UpdateSchlagText ();
+        }
+
         /// <summary>
         /// Kultur is taken from the first selected plot that has one, or is null if none does.
         /// </summary>
-        void SchlaegeSelected( List<IEntity> schlaege)
+        void UpdateKultur()
         {
             _kultur = null;
-            foreach (ResourceSchlag schlag in schlaege) {
+            foreach (ResourceSchlag schlag in _schlaege) {
                 if (!string.IsNullOrEmpty(schlag.Kultur)) {
                     _kultur = schlag.Kultur;
                     break;
                 }
             }
-            _schlaege = schlaege;
-			UpdateSchlagText ();
         }
 
         public void SelectFlaeche(string val){
@@ -356,9 +361,7 @@ namespace ELSA.PageModels
                 p.MaxValue = 100;
                 g.Add(p);
                 // The crop shown is the first one among the chosen plots, as SchlaegeSelected takes it.
-                foreach (ResourceSchlag s in _schlaege) {
-                    if (_kultur == null && !string.IsNullOrEmpty(s.Kultur)) _kultur = s.Kultur;
-                }
+                UpdateKultur();
 				g.Add ("Kultur", _kultur, PropertyType.Generic, null);
                 // The unit and the per-hectare suffix are built into the format, e.g. 1250.5 in
                 // "kg" per ha is shown as "1,250.5 kg pro ha".
