@@ -67,6 +67,9 @@ namespace ELSA.Tests
 
 		public T Model<T>() where T : class => Top.BindingContext as T;
 
+		/// <summary>The row of the form on top that is named <paramref name="name"/>.</summary>
+		public ELSA.Entities.Properties.Property Switch(string name) => Model<ELSA.PageModels.FormPageModel>().PropertyGroups.SelectMany(g => g).Single(p => p.Name == name);
+
 		/// <summary>Every page that has been on top, in order.</summary>
 		public List<Page> Shown { get; } = new List<Page>();
 

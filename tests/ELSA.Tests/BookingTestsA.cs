@@ -98,7 +98,7 @@ namespace ELSA.Tests
 			Tap("Am Bach");
 			host.Back();
 			Tap("Neue Kultur anlegen ...");
-			host.Model<FormPageModel>().PropertyGroups.SelectMany(g => g).Single(p => p.Name == "Mehrschnittiges Feldfutter").BoolValue = true;
+			host.Switch("Mehrschnittiges Feldfutter").BoolValue = true;
 			host.Back();
 			Open(m => m.AddAussaat());
 			Assert.Equal("101(2)", Shown("Schläge"));

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using ELSA.Entities;
-using ELSA.Entities.Properties;
 using ELSA.PageModels;
 using ELSA.Pages;
 using Xamarin.Forms;
@@ -62,8 +61,6 @@ namespace ELSA.Tests
 			form.OnItemSelected(form, new SelectedItemChangedEventArgs(property, 0));
 			host.Settle();
 		}
-
-		Property Switch(string name) => ((FormPage)host.Top).PageModel.PropertyGroups.SelectMany(g => g).Single(p => p.Name == name);
 
 		void Date(string row, string date)
 		{
@@ -196,7 +193,7 @@ namespace ELSA.Tests
 			host.Back();
 			Tap("Menge");
 			Tap("Menge", "75");
-			Switch("Per ha").BoolValue = false;
+			host.Switch("Per ha").BoolValue = false;
 			host.Toolbar("Speichern");
 			Tap("Mitarbeiter auswählen ...");
 			Pick("Bert");
@@ -212,9 +209,9 @@ namespace ELSA.Tests
 			Launch("W").AddErnteAction();
 			host.Settle();
 			Assert.Equal("Lese", host.Top.Title);
-			Switch("Abgabe an WG/EZG").BoolValue = true;
+			host.Switch("Abgabe an WG/EZG").BoolValue = true;
 			host.Toolbar("Verwerfen");
-			Assert.False(Switch("Abgabe an WG/EZG").BoolValue);
+			Assert.False(host.Switch("Abgabe an WG/EZG").BoolValue);
 			Tap("Schläge auswählen ...");
 			Pick("Sonnenhang");
 			host.Back();
@@ -227,7 +224,7 @@ namespace ELSA.Tests
 			Tap("Säure", "7,5");
 			Tap("Qualitätsstufe");
 			Pick("Qualitätswein");
-			Switch("Abgabe an WG/EZG").BoolValue = true;
+			host.Switch("Abgabe an WG/EZG").BoolValue = true;
 			Tap("Mitarbeiter auswählen ...");
 			Pick("Anna", "Bert");
 			host.Back();
